@@ -5,23 +5,6 @@ using System.Collections.Generic;
 
 namespace TIA
 {
-    #region public Enums
-    public enum DatablockType
-    {
-        SharedDB,
-        GlobalDB,
-        InstanceDB,
-        Error
-    }
-
-    public enum DatablockMemory
-    {
-        Standard,
-        Optimized,
-        Error
-    }
-    #endregion
-
     public class DataBlock
     {
         private XmlDocument doc = new XmlDocument();
