@@ -683,9 +683,9 @@ namespace S7_1500_Redundancy_Wizard
 
                     hmMap.Name = profiName;
 
-                    hmMap.Q = API.Devices.GetAddressSpace(device, muxWriteSection, AddressType.outputs);
+                    hmMap.Q = API.Devices.GetAddressSpace(device, muxWriteSection, AddressType.output);
                     
-                    hmMap.I = API.Devices.GetAddressSpace(device, muxReadSection, AddressType.inputs);
+                    hmMap.I = API.Devices.GetAddressSpace(device, muxReadSection, AddressType.input);
 
                     hmAddressMap.Add(hmMap);
                 }
@@ -750,9 +750,9 @@ namespace S7_1500_Redundancy_Wizard
         {
             UserInputData.Addresses = API.Devices.GetIDeviceSpace(device);
 
-            UserInputData.LocalI = API.Devices.GetAddressSpace(device, AddressType.inputs);
+            UserInputData.LocalI = API.Devices.GetAddressSpace(device, AddressType.input);
 
-            UserInputData.LocalQ = API.Devices.GetAddressSpace(device, AddressType.outputs);
+            UserInputData.LocalQ = API.Devices.GetAddressSpace(device, AddressType.output);
 
             // hmQStart and hmQEnd carry the input range and hmIStart and hmIEnd the output range,
             // as taken from LocalI and LocalQ here and written back below.
@@ -770,7 +770,7 @@ namespace S7_1500_Redundancy_Wizard
             {
                 foreach (String dev in Networks.Find(x => x.Name == subnet).Devices)
                 {
-                    int iStart = API.Devices.GetAddressSpace(dev, AddressType.inputs).StartAdress;
+                    int iStart = API.Devices.GetAddressSpace(dev, AddressType.input).StartAdress;
 
                     // A start or end of -1 means the device has no such address space and is
                     // skipped. Ranges only grow: LocalI 100..132 and a device with inputs 90..120
@@ -780,21 +780,21 @@ namespace S7_1500_Redundancy_Wizard
                         hmQStart = iStart;
                     }
 
-                    int iEnd = API.Devices.GetAddressSpace(dev, AddressType.inputs).EndAdress;
+                    int iEnd = API.Devices.GetAddressSpace(dev, AddressType.input).EndAdress;
 
                     if ((iEnd != -1) && (iEnd > hmQEnd))
                     {
                         hmQEnd = iEnd;
                     }
 
-                    int qStart = API.Devices.GetAddressSpace(dev, AddressType.outputs).StartAdress;
+                    int qStart = API.Devices.GetAddressSpace(dev, AddressType.output).StartAdress;
 
                     if ((qStart != -1) && (qStart < hmIStart))
                     {
                         hmIStart = qStart;
                     }
 
-                    int qEnd = API.Devices.GetAddressSpace(dev, AddressType.outputs).EndAdress;
+                    int qEnd = API.Devices.GetAddressSpace(dev, AddressType.output).EndAdress;
 
                     if ((qEnd != -1) && (qEnd > hmIEnd))
                     {
@@ -1316,7 +1316,7 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         static private int AlarmAreasDBchange(TIA.DataBlock DB, String block, int index, String networkDevices)
         {
-            DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "I_ADDRESS", API.Devices.GetAddressSpace(networkDevices, block, AddressType.inputs).StartAdress.ToString());
+            DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "I_ADDRESS", API.Devices.GetAddressSpace(networkDevices, block, AddressType.input).StartAdress.ToString());
             DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "DEVICE_NUMBER", API.Devices.GetDeviceNumber(networkDevices).ToString());
             DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "LENGTH", "2");
             index++;
@@ -1328,7 +1328,7 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         static private int iOAddressChange(TIA.DataBlock DB, String block, int index, String networkDevices)
         {
-            DB.ArraySetPoint("IntArray", index.ToString(), API.Devices.GetAddressSpace(networkDevices, block, AddressType.outputs).StartAdress.ToString());
+            DB.ArraySetPoint("IntArray", index.ToString(), API.Devices.GetAddressSpace(networkDevices, block, AddressType.output).StartAdress.ToString());
             index++;
             return index;
         }

@@ -964,7 +964,7 @@ namespace S7_1500_Redundancy_Wizard
 
             try
             {
-                startup = Block.GetBlockByNumber("100", BlockType.OrganizationalBlock);
+                startup = Block.GetBlockByNumber("100", BlockType.OB);
 
                 string initID = startup.Network.GetFunctionReferenceID("INIT", "1");
                 startup.Network.RemoveVariables("1");
@@ -1180,9 +1180,9 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         private static void OBtoFB(string obNumber)
         {
-            if(Block.GetBlockByNumber(obNumber,BlockType.OrganizationalBlock) != null)
+            if(Block.GetBlockByNumber(obNumber,BlockType.OB) != null)
             {
-                Block startup = Block.GetBlockByNumber(obNumber, BlockType.OrganizationalBlock);
+                Block startup = Block.GetBlockByNumber(obNumber, BlockType.OB);
                 convertOBToFB(Directories.XML + "\\Userblocks\\" + startup.BlockInterface.BlockName, "User_OB" + obNumber, "6");
                 buildDB(Directories.XML + "\\User_OB" + obNumber, 30, "User_OB" + obNumber + "_DB");
                 XmlDocument document = new XmlDocument();
@@ -1324,7 +1324,7 @@ namespace S7_1500_Redundancy_Wizard
             // when it sets status to 1.
             folders.Load(Directories.XML + "\\Userblocks\\FolderSystem.xml");
             XmlDocument document = new XmlDocument();
-            if(DB.GetDataBlockType() == DatablockType.Instance)
+            if(DB.GetDataBlockType() == DatablockType.InstanceDB)
             {
                 string SourceName = DB.InstanceOf();
                 string Source = Directories.XML + "\\Userblocks\\" + SourceName + ".xml";

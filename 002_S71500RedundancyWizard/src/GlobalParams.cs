@@ -32,6 +32,15 @@ namespace S7_1500_Redundancy_Wizard
 
 
 
+    /// <summary>
+    /// Indexes the Q and I entries of the transfer section arrays.
+    /// </summary>
+    public enum TransferDir
+    {
+        Q = 0,
+        I = 1
+    };
+
     public enum SharedIOState
     {
         Connect = 0,

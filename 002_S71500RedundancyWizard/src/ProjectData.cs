@@ -62,15 +62,15 @@ namespace  S7_1500_Redundancy_Wizard
                         if (type == Controller.Master)
                         {
                             UserInputData.StandbyNumber = API.Devices.GetDeviceNumber(device).ToString();//save the standby device number so we can know the standby interface address later
-                            UserInputData.GSDMasterI = API.Devices.GetAddressSpace(device, TIA.AddressType.I);
-                            UserInputData.GSDMasterQ = API.Devices.GetAddressSpace(device, TIA.AddressType.Q);
+                            UserInputData.GSDMasterI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
+                            UserInputData.GSDMasterQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
                         }
                         else
                         if (type == Controller.Standby)
                         {
                             UserInputData.MasterNumber = API.Devices.GetDeviceNumber(device).ToString();//save the master device number so we can know the master interface address later
-                            UserInputData.GSDStandbyQ = API.Devices.GetAddressSpace(device, TIA.AddressType.Q);
-                            UserInputData.GSDStandbyI = API.Devices.GetAddressSpace(device, TIA.AddressType.I);
+                            UserInputData.GSDStandbyQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
+                            UserInputData.GSDStandbyI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
 
                         }
                         // A GSD entry named after a CPU is skipped, so its ranges neither raise
@@ -83,7 +83,7 @@ namespace  S7_1500_Redundancy_Wizard
                 // otherwise used in other transfer areas
                 if (API.Devices.GetModuleNames(device).Find(x => x.ToLower().Contains(transferNameQ.ToLower())) != null) //module used for M/S
                 {
-                    adpressSpaceQ = API.Devices.GetAddressSpace(device, transferNameQ, TIA.AddressType.Q);
+                    adpressSpaceQ = API.Devices.GetAddressSpace(device, transferNameQ, TIA.AddressType.output);
                     // Any range reaching MSXferStart counts as an overlap. Errors are only
                     // collected and scanning continues, so one device can add up to four entries.
                     if (adpressSpaceQ.EndAdress >= UserInputData.MSXferStart)
@@ -102,7 +102,7 @@ namespace  S7_1500_Redundancy_Wizard
                     if (adpressSpaceQ.StartAdress < adpressSpaceStandbyI.StartAdress)
                         adpressSpaceStandbyI.StartAdress = adpressSpaceQ.StartAdress;
 
-                    adpressSpaceI = API.Devices.GetAddressSpace(device, transferNameQ, TIA.AddressType.I);
+                    adpressSpaceI = API.Devices.GetAddressSpace(device, transferNameQ, TIA.AddressType.input);
                     if (adpressSpaceI.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
@@ -118,7 +118,7 @@ namespace  S7_1500_Redundancy_Wizard
                     if (adpressSpaceI.StartAdress < adpressSpaceMasterQ.StartAdress)
                         adpressSpaceMasterQ.StartAdress = adpressSpaceI.StartAdress;
 
-                    adpressSpaceQ = API.Devices.GetAddressSpace(device, transferNameI, TIA.AddressType.Q);
+                    adpressSpaceQ = API.Devices.GetAddressSpace(device, transferNameI, TIA.AddressType.output);
                     if (adpressSpaceQ.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
@@ -133,7 +133,7 @@ namespace  S7_1500_Redundancy_Wizard
                     if (adpressSpaceQ.StartAdress < adpressSpaceStandbyI.StartAdress)
                         adpressSpaceStandbyI.StartAdress = adpressSpaceQ.StartAdress;
 
-                    adpressSpaceI = API.Devices.GetAddressSpace(device, transferNameI, TIA.AddressType.I);
+                    adpressSpaceI = API.Devices.GetAddressSpace(device, transferNameI, TIA.AddressType.input);
                     if (adpressSpaceI.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
@@ -152,7 +152,7 @@ namespace  S7_1500_Redundancy_Wizard
                 {
                     // With no transfer module, the device's whole I/O range is checked and
                     // accumulated in the same way.
-                    adpressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.Q);
+                    adpressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
                     if (adpressSpaceQ.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
@@ -173,7 +173,7 @@ namespace  S7_1500_Redundancy_Wizard
                     if (adpressSpaceQ.StartAdress < adpressSpaceStandbyI.StartAdress)
                         adpressSpaceStandbyI.StartAdress = adpressSpaceQ.StartAdress;
 
-                    adpressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.I);
+                    adpressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
                     if (adpressSpaceI.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
@@ -399,8 +399,8 @@ namespace  S7_1500_Redundancy_Wizard
                     foreach (string device in subnet.Devices)
                     {
                         string controller = API.GetControllerName(device);
-                        TIA.AddressSpace adpressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.I);
-                        TIA.AddressSpace adpressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.Q);
+                        TIA.AddressSpace adpressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
+                        TIA.AddressSpace adpressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
 
                         if (adpressSpaceI.StartAdress > -1 || adpressSpaceQ.StartAdress > -1)
                         {

@@ -1,4 +1,3 @@
-using S7_1500_Redundancy_Wizard.Interface;
 using Siemens.Engineering;
 using System;
 using System.ComponentModel;
