@@ -309,6 +309,8 @@ namespace S7_1500_Redundancy_Wizard
             TIAFolder folderSystem = new TIAFolder();
             API.GetFileSystem(selectedDevice,ref folderSystem);
             
+            // The project's folders are kept in Userblocks, where makeInstanceNonOptimized reads them.
+            folderSystem.Save(Directories.XML + "\\Userblocks\\FolderSystem.xml");
             status = 0;
             if(folderSystem.GetFolderFromPath("/Program blocks/Redundancy_Blocks") != null)
             {
@@ -316,7 +318,6 @@ namespace S7_1500_Redundancy_Wizard
                 // loads FolderSystem.xml from that folder. UpdateDB always strips the last path
                 // segment again.
                 Directories.XML += "\\Userblocks";
-                folderSystem.Save(Directories.XML + "\\FolderSystem.xml");
                 status = 1;
             }   
             else
@@ -1320,8 +1321,8 @@ namespace S7_1500_Redundancy_Wizard
         private static DataBlock makeInstanceNonOptimized(DataBlock DB)
         {
             TIAFolder folders = new TIAFolder();
-            // The folder tree is read from Userblocks\FolderSystem.xml, the file Configure writes
-            // when it sets status to 1.
+            // The folder tree is read from Userblocks\FolderSystem.xml, the project's folders that
+            // Configure keeps there.
             folders.Load(Directories.XML + "\\Userblocks\\FolderSystem.xml");
             XmlDocument document = new XmlDocument();
             if(DB.GetDataBlockType() == DatablockType.InstanceDB)
@@ -1338,10 +1339,12 @@ namespace S7_1500_Redundancy_Wizard
             else
             {
                 DB.MakeNonOptimized();
+                DB.Save(DB.Path);
                 API.ImportBlocks(selectedDevice, DB.Path, folders.GetPath(DB.Name));
             }          
             API.Compile(selectedDevice);
-            API.ExportBlock(selectedDevice, DB.Path, DB.Name);
+            // ExportBlock adds the extension itself.
+            API.ExportBlock(selectedDevice, Path.ChangeExtension(DB.Path, null), DB.Name);
             DB.Remove();
             document.Load(DB.Path);
             DB.LoadDB(document, DB.Path);
