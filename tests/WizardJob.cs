@@ -10,7 +10,7 @@ namespace Tests
 {
     /// <summary>
     /// A temporary copy of the built wizard (its program folder with the payload) holding the test
-    /// runner, and a copy of the stand-in's example project next to it. Run starts the runner
+    /// runner, and a copy of a project (the stand-in's example) next to it. Run starts the runner
     /// under Mono, so the wizard's folder is the program's folder, as when it runs for real.
     /// </summary>
     public sealed class WizardJob : IDisposable
@@ -22,7 +22,7 @@ namespace Tests
         public readonly string Program;
         readonly string project;
 
-        public WizardJob()
+        public WizardJob(string example = "Example.ap13")
         {
             string output = AppDomain.CurrentDomain.BaseDirectory;
             string configuration = new DirectoryInfo(output).Parent.Name;
@@ -31,7 +31,7 @@ namespace Tests
             copy(wizard, Program);
             File.Copy(Path.Combine(output, "WizardRunner.exe"), Path.Combine(Program, "WizardRunner.exe"));
             project = Path.Combine(Dir, "Project.ap13");
-            File.Copy(TempProject.Data("Example.ap13"), project);
+            File.Copy(TempProject.Data(example), project);
         }
 
         public void Dispose()

@@ -491,7 +491,7 @@ namespace S7_1500_Redundancy_Wizard
                         try
                         {
                             API.ExportBlock(device, Directories.HM + string.Format(@"\{0}", fileName), fileName);
-                            API.ExportTags(device, Directories.HM);
+                            API.ExportTags(device, Directories.HM + @"\");
                         }
                         catch (Exception e)
                         {
