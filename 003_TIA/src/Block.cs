@@ -56,10 +56,11 @@ namespace TIA
                     uids.Add(id);
             }
 
+            string number = key(BlockInterface.BlockType, BlockInterface.Number);
             string FilePath;
-            if (!blockNumbers.TryGetValue(key(BlockInterface.BlockType, BlockInterface.Number), out FilePath))
+            if (!blockNumbers.TryGetValue(number, out FilePath))
             {
-                blockNumbers.Add(key(BlockInterface.BlockType, BlockInterface.Number), path);
+                blockNumbers.Add(number, path);
                 return true;
             }
             return FilePath == path;
