@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using Siemens.Engineering.HW;
 using Siemens.Engineering.Library;
-using Siemens.Engineering.Library.MasterCopies;
 
 namespace Siemens.Engineering
 {
