@@ -107,6 +107,9 @@ namespace Tests
             db.ArraySetPoint("Areas", "0", "LENGTH", "2");
             Assert.Equal("44", db.GetArraySetPoint("Areas", "1", "ADDRESS"));
             Assert.Equal("2", db.GetArraySetPoint("Areas", "0", "LENGTH"));
+            // A start value after the member's first is found by its index.
+            db.ArraySetPoint("Areas", "2", "ADDRESS", "48");
+            Assert.Equal("48", db.GetArraySetPoint("Areas", "2", "ADDRESS"));
 
             db.ArraySetPoint("Bytes", "2", "9");
             db.ArraySetPoint("Bytes", "3", "1");
@@ -123,10 +126,10 @@ namespace Tests
         public void DataBlockSizeAndMembers()
         {
             DataBlock db = values();
-            // The last member, Array[0..9] of Byte at bit 32 with 8 bits each: (32 + 9 * 8) / 8.
-            Assert.Equal(13, db.GetSize());
+            // The last member, Array[0..9] of Byte at bit 32 with 8 bits each: (32 + 10 * 8) / 8.
+            Assert.Equal(14, db.GetSize());
             db.SetArrayLength("Bytes", "19");
-            Assert.Equal(23, db.GetSize());
+            Assert.Equal(24, db.GetSize());
 
             Assert.Equal(new[] { "Count", "Flag", "Areas", "Bytes" }, db.GetMemberNames());
             Member count = db.GetMemberInfo("Count");

@@ -39,6 +39,10 @@ namespace Tests
             // Only a symbol whose last component ends the match counts.
             Assert.Null(block.Network.GetVariableReferenceID("Motor_DB", "1"));
             Assert.Null(block.Network.GetVariableReferenceID("Missing", "1"));
+            // An earlier symbol that holds only the first components of the name is passed over.
+            block.Network.AddTagReference(block, "Line_DB", "Int", "GlobalVariable", "1");
+            int speed = block.Network.AddTagReference(block, "Line_DB.Speed", "Int", "GlobalVariable", "1");
+            Assert.Equal(speed.ToString(), block.Network.GetVariableReferenceID("Line_DB.Speed", "1"));
         }
 
         [Fact]

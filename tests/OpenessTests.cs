@@ -154,8 +154,8 @@ namespace Tests
         {
             using (TempProject p = new TempProject())
             {
-                // Deeper folders first; the top-level folder's own types are not listed.
-                Assert.Equal(new[] { "Valve", "Motor" }, p.API.GetUDTs(plc));
+                // The top-level folder's own types first, then the user folders, deeper ones first.
+                Assert.Equal(new[] { "Top_UDT", "Valve", "Motor" }, p.API.GetUDTs(plc));
 
                 p.API.ExportUDTs(plc, p["Valve.xml"], "Valve");
                 p.API.ExportUDTs(plc, p["Top.xml"], "Top_UDT");
@@ -166,6 +166,7 @@ namespace Tests
                 udt.SelectSingleNode("Document/SW.ControllerDatatype/AttributeList/Name").InnerText = "Pump";
                 udt.Save(p["Pump.xml"]);
                 p.API.ImportUDTs(plc, p["Pump.xml"]);
+                Assert.Contains("Pump", p.API.GetUDTs(plc));
                 p.API.ExportUDTs(plc, p["Pump2.xml"], "Pump");
                 Assert.True(File.Exists(p["Pump2.xml"]));
             }
@@ -223,16 +224,16 @@ namespace Tests
             using (TempProject p = new TempProject())
             {
                 p.API.Library.ConnectProjectLibrary();
-                // First-level folder copies are listed twice.
-                Assert.Equal(new[] { "LibBlock", "LibType", "LibTags", "FolderCopy", "DeepCopy", "FolderCopy" }, p.API.Library.GetMasterCopies());
+                Assert.Equal(new[] { "LibBlock", "LibType", "LibTags", "FolderCopy", "DeepCopy" }, p.API.Library.GetMasterCopies());
 
-                p.API.ImportBlocksFromLibrary(plc, "DeepCopy", "/Program blocks/Library");
+                // Each deeper segment is a folder inside the one before it.
+                p.API.ImportBlocksFromLibrary(plc, "DeepCopy", "/Program blocks/Library/Templates");
                 p.API.ImportBlocksFromLibrary(plc, "LibBlock", "");
                 p.API.ImportDataTypesFromLibrary(plc, "LibType");
                 p.API.ImportTagTableFromLibrary(plc, "LibTags");
                 TIAFolder folder = new TIAFolder();
                 p.API.GetFileSystem(plc, ref folder);
-                Assert.Equal("/Program blocks/Library", folder.GetPath("Deep_FC"));
+                Assert.Equal("/Program blocks/Library/Templates", folder.GetPath("Deep_FC"));
                 Assert.Equal("/Program blocks", folder.GetPath("Lib_FC"));
                 p.API.ExportUDTs(plc, p["Lib_UDT.xml"], "Lib_UDT");
                 Assert.True(File.Exists(p["Lib_UDT.xml"]));

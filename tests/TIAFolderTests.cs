@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using TIA;
 using Xunit;
 
@@ -48,9 +49,20 @@ namespace Tests
         public void SaveAndLoadKeepTheTree()
         {
             string path = Path.GetTempFileName();
-            tree().Save(path);
+            TIAFolder saved = tree();
+            // An empty folder, saved as an empty element, between two others.
+            TIAFolder spare = new TIAFolder();
+            spare.Name = "Spare";
+            saved.AddSubFolder(spare);
+            TIAFolder data = new TIAFolder();
+            data.Name = "Data";
+            data.AddBlockNames("Values");
+            saved.AddSubFolder(data);
+            saved.Save(path);
             TIAFolder loaded = new TIAFolder();
             loaded.Load(path);
+            // The file just loaded can be written again.
+            loaded.Save(path);
             File.Delete(path);
 
             Assert.Equal("Program blocks", loaded.Name);
@@ -58,6 +70,8 @@ namespace Tests
             Assert.Equal("Redundancy_Blocks", loaded.SubFolders[0].Name);
             Assert.Equal(new[] { "PRE_Q_CACHE", "Main" }, loaded.SubFolders[0].SubFolders[0].BlockNames);
             Assert.Equal("/Program blocks/Redundancy_Blocks/Caches", loaded.GetPath("PRE_Q_CACHE"));
+            Assert.Equal(new[] { "Redundancy_Blocks", "Spare", "Data" }, loaded.SubFolders.Select(x => x.Name));
+            Assert.Equal("/Program blocks/Data", loaded.GetPath("Values"));
         }
     }
 }

@@ -310,8 +310,9 @@ namespace TIA
                             found = false;
                         }
                     }
-                    // The first Access whose last component ended a match is returned.
-                    if (found)
+                    // The first Access whose last component ended a match of all the name's
+                    // components is returned.
+                    if (found && iterater == Names.Length)
                     {
                         return var.Attributes.GetNamedItem("UId").Value;
                     }

@@ -409,11 +409,15 @@ namespace TIA
 
 
         /// <summary>
-        /// Collects data type names depth first from all user folders; names directly in the
-        /// top-level data type folder are not included.
+        /// Collects the data type names directly in the top-level data type folder, then depth
+        /// first from all user folders.
         /// </summary>
         private void getUDTs(ControllerTarget controller, ref List<string> udts)
         {
+            foreach (Siemens.Engineering.SW.ControllerDatatype udt in controller.ControllerDatatypeFolder.Datatypes)
+            {
+                udts.Add(udt.Name);
+            }
             Siemens.Engineering.SW.ControllerDatatypeUserFolderAggregation UDTFolders = controller.ControllerDatatypeFolder.Folders;
             foreach (ControllerDatatypeUserFolder folder in UDTFolders)
             {

@@ -220,16 +220,14 @@ namespace TIA
                     // The array's element members are read from its first nested section.
                     Array = Array.SelectSingleNode("Data:Sections/Data:Section", nsmgr);
                     Array = getXMLMember(memberName, Array.ChildNodes);
-                    // Only the first StartValue of the member is checked; a value whose Path
-                    // differs gives null.
-                    if (Array.SelectSingleNode("Data:StartValue", nsmgr) != null)
+                    // The StartValue whose Path is the index is returned; with none, null.
+                    foreach (XmlNode item in Array.SelectNodes("Data:StartValue", nsmgr))
                     {
-                        Array = Array.SelectSingleNode("Data:StartValue", nsmgr);
-                        if (Array.Attributes.GetNamedItem("Path") != null)
+                        if (item.Attributes.GetNamedItem("Path") != null)
                         {
-                            if (Array.Attributes.GetNamedItem("Path").Value == index)
+                            if (item.Attributes.GetNamedItem("Path").Value == index)
                             {
-                                return Array.InnerText;
+                                return item.InnerText;
                             }
                         }
                     }
@@ -444,9 +442,10 @@ namespace TIA
                             if (node.Attributes.GetNamedItem("Name").Value == "Offset") offeset = int.Parse(node.InnerText);
                             if (node.Attributes.GetNamedItem("Name").Value == "PaddedSize") typesize = int.Parse(node.InnerText);
                         }
-                        // The bound is taken as the text between ".." and "]", so "Array[0..9] of
-                        // Int" gives 9, which multiplies the padded element size. With Offset 16,
-                        // PaddedSize 16 and bound 9, size is (16 + 144) / 8 = 20 bytes.
+                        // The bounds are the text between "[" and ".." and between ".." and "]",
+                        // so "Array[0..9] of Int" gives 10 elements, which multiply the padded
+                        // element size. With Offset 16, PaddedSize 16 and 10 elements, size is
+                        // (16 + 160) / 8 = 22 bytes.
                         if(Section.Attributes.GetNamedItem("Datatype").Value.Contains("Array"))
                         {
                             int loc1 = Section.Attributes.GetNamedItem("Datatype").Value.IndexOf(']');
@@ -454,7 +453,9 @@ namespace TIA
                             string arraystarts = Section.Attributes.GetNamedItem("Datatype").Value;
                             arraystarts = arraystarts.Remove(loc1);
                             arraystarts = arraystarts.Remove(0, loc2 + 2);
-                            typesize = typesize * int.Parse(arraystarts);
+                            int loc0 = Section.Attributes.GetNamedItem("Datatype").Value.IndexOf('[');
+                            int lower = int.Parse(Section.Attributes.GetNamedItem("Datatype").Value.Substring(loc0 + 1, loc2 - loc0 - 1));
+                            typesize = typesize * (int.Parse(arraystarts) - lower + 1);
                             // Offset and PaddedSize are in bits, hence the division by 8 with
                             // rounding up.
                             size = (int)Math.Ceiling((offeset + typesize) / BITS);

@@ -153,7 +153,7 @@ namespace TIA
             {
                 // The first end tag seen at this level ends the load, so anything after the root
                 // folder's closing tag is ignored.
-                if (reader.NodeType == XmlNodeType.EndElement) return;
+                if (reader.NodeType == XmlNodeType.EndElement) break;
                 if (reader.NodeType == XmlNodeType.Element)
                 {
                     if (reader.Name == "Folder")
@@ -178,12 +178,15 @@ namespace TIA
                     }
                 }
             }
+            reader.Close();
         }
         ///<hidden />
         internal void Load(ref XmlReader reader)
         {
             // The reader is on the Folder start tag, so the Name attribute belongs to this folder.
             Name = reader.GetAttribute("Name");
+            // An empty Folder element has no end tag, so it closes at once.
+            if (reader.IsEmptyElement) return;
             while (reader.Read())
             {
                 // This end tag closes this folder and returns control to the parent's loop.

@@ -37,8 +37,7 @@ namespace TIA
         }
 
         /// <summary>
-        /// Top-level master copies come first, then every copy in the folder tree; the second loop
-        /// adds the first-level folders' copies again, so those names appear twice.
+        /// Top-level master copies come first, then every copy in the folder tree.
         /// </summary>
         public List<string> GetMasterCopies()
         {
@@ -52,17 +51,6 @@ namespace TIA
                 foreach (MasterCopyUserFolder folder in Library.MasterCopyFolder.Folders)
                 {
                     addSubFolders(ref masterCopies, folder);
-                }
-            }
-            if (Library.MasterCopyFolder.Folders != null)
-            {
-                foreach (MasterCopyUserFolder folder in Library.MasterCopyFolder.Folders)
-                {
-                    
-                    foreach (MasterCopy master in folder.MasterCopies)
-                    {
-                        masterCopies.Add(master.Name);
-                    }
                 }
             }
             return masterCopies;
@@ -102,14 +90,14 @@ namespace TIA
                 }
                 for (int i = 3; i < segments.Length; i++)
                 {
-                    // Every later segment is looked up and created directly under the root block
-                    // folder, not inside the previous segment, and the copy lands in the last one.
-                    ProgramblockUserFolder tempFolder = controller.ProgramblockFolder.Folders.Find(segments[i]);
+                    // Every later segment is looked up and created inside the previous one, and the
+                    // copy lands in the last one.
+                    ProgramblockUserFolder tempFolder = folder.Folders.Find(segments[i]);
                     if (tempFolder == null)
                     {
-                        controller.ProgramblockFolder.Folders.Create(segments[i]);
+                        folder.Folders.Create(segments[i]);
                     }
-                    tempFolder = controller.ProgramblockFolder.Folders.Find(segments[i]);
+                    tempFolder = folder.Folders.Find(segments[i]);
                     folder = tempFolder;
                     tempFolder = null;
                 }
