@@ -69,6 +69,7 @@ namespace S7_1500_Redundancy_Wizard
             okButton.Height = 50;
             okButton.HorizontalAlignment = HorizontalAlignment.Left;
             okButton.Click += Ack_Click;
+            myPanel.Visibility = Visibility.Visible;
             myPanel.Children.Add(okButton);
         }
         public void MainControllersErrorHandle()
@@ -120,7 +121,6 @@ namespace S7_1500_Redundancy_Wizard
         }
         void Ack_Click(object sender, RoutedEventArgs e)
         {
-            int I = 0;
             foreach (var x in myPanel.Children)
             {
                 var Pan = x as StackPanel;
@@ -144,14 +144,15 @@ namespace S7_1500_Redundancy_Wizard
                         {
                             HMsections.StandbyTransferSections[int.Parse(Stat.Text)] = textBox.Text;
                         }
-                        ConfigureSharedIO.Errors.RemoveAt(I);
+                        // The entry this row answered: one per type and section index.
+                        ConfigureSharedIO.Errors.RemoveAll(y => y.status == int.Parse(Stat.Text) &&
+                            y.TypeofError == (type.Text == "Master" ? ErrorType.HMMasterTransferName : ErrorType.HMStandbyTransferName));
                     }
-                    I++;
                 }
             }
             // Once every transfer name is resolved, shared IO restarts from reading network info.
-            // Otherwise the project is disconnected and the user corrects the Profinet name and
-            // starts again from the Configure button.
+            // Otherwise the entries left are dropped, the project is disconnected and the user
+            // corrects the Profinet name and starts again from the Configure button.
             if (ConfigureSharedIO.Errors.Count == 0)
             {
                 Working.working = true;
@@ -162,6 +163,7 @@ namespace S7_1500_Redundancy_Wizard
                 myPanel.Visibility = Visibility.Collapsed;
                 return;
             }
+            ConfigureSharedIO.Errors.Clear();
             Worker.RunWorkerAsync(new Func<bool>(() => ConfigureSoftware.Disconnect()));
             State = SharedIOState.Disconnect;
             Status.Text = "Please Correct Profinet Name";

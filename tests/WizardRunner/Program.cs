@@ -92,8 +92,8 @@ namespace WizardRunner
         static bool step(string name, Func<bool> job)
         {
             Console.WriteLine("step {0} {1} status {2}", name, job(), ConfigureSoftware.status);
-            // Page 12 stops on ConfigureSoftware's errors, page 23 on either list.
-            bool errors = ConfigureSoftware.Errors.Count != 0 || (shared && ConfigureSharedIO.Errors.Count != 0);
+            // Pages 12 and 23 stop on either list.
+            bool errors = ConfigureSoftware.Errors.Count != 0 || ConfigureSharedIO.Errors.Count != 0;
             return !errors && name != until;
         }
 

@@ -161,14 +161,22 @@ namespace S7_1500_Redundancy_Wizard
             //Surface any exception raised by the background task
             Boolean taskResult = (Boolean)e.Result;
             //Handle Errors in the Error State
-            if (error && state == RedundantIOState.Error && ConfigureSoftware.Errors.Count == 0)
+            if (error && state == RedundantIOState.Error && ConfigureSoftware.Errors.Count == 0 && ConfigureSharedIO.Errors.Count == 0)
             {
-                // Errors were reported earlier and the list is now empty, so restart from the
+                // Errors were reported earlier and both lists are now empty, so restart from the
                 // Connect step.
                 state = RedundantIOState.Connect;
                 error = false;
             }
             //Handle new Errors
+            if (ConfigureSharedIO.Errors.Count != 0 && !error)
+            {
+                // GetProjectData records transfer overlaps and misconfigurations here; they are
+                // reported first.
+                Handler.SharedIOErrorHandle();
+                state = RedundantIOState.Error;
+                error = true;
+            }
             if (ConfigureSoftware.Errors.Count != 0 && !error)
             {
                 // Errors are reported only on the first completion that sees them. The error flag
