@@ -108,6 +108,34 @@ namespace Tests
         }
 
         [Fact]
+        public void ASecondPassAfterOkStartsAfresh()
+        {
+            using (WizardJob job = new WizardJob("SharedIO.ap13"))
+            {
+                // The head module's MASTER_Q_IO area is named MQ_IO; the user enters that name and
+                // presses OK, and the page goes on from VerifyMainControllers in the same session.
+                job.Edit(doc =>
+                {
+                    XmlElement area = (XmlElement)doc.SelectSingleNode("//Device[@Name='HM_1']//InternalDeviceItem[@Name='MASTER_Q_IO']");
+                    area.SetAttribute("Name", "MQ_IO");
+                    ((XmlElement)area["Address"]).SetAttribute("StartAddress", "50");
+                });
+                string output = run(job, "Answer=MQ_IO");
+                Assert.Equal(new[] { "error ConfigureSharedIO HMMasterTransferName 0 PLCHM" }, WizardJob.Errors(output));
+                Assert.Contains("done True", output);
+                Assert.Equal("50", startValue(job.Project, "PLCHM", "HM_CONFIG", "IDEVICE_MASTER_Q_OFFSET"));
+
+                // Entries no row answers are kept after the Disconnect; Configure starts again from
+                // ConnectProject, which empties the list, so CheckHMData reports each once more.
+                job.Edit(doc => doc.SelectSingleNode("//Device[@Name='HM_1']//Attribute[@Name='_PUBLIC_ProfinetDeviceName']/@Value").Value = "hm2");
+                output = run(job, "Answer=MQ_IO");
+                Assert.Contains("kept 2", output);
+                Assert.Contains("step CheckHMData", output.Split('\n').Last(x => x.StartsWith("step")));
+                Assert.Equal(2, WizardJob.Errors(output).Count(x => x.Contains("HMGSDNotInMaster")));
+            }
+        }
+
+        [Fact]
         public void TransferAreasAndModulesAreCheckedAgainstTheTransferStart()
         {
             using (WizardJob job = new WizardJob("SharedIO.ap13"))

@@ -15,7 +15,7 @@ namespace S7_1500_Redundancy_Wizard
     {
         /// <summary>
         /// Collects every problem found by the checks and configuration steps. Nothing in this
-        /// class clears it.
+        /// class clears it; ConfigureSoftware.ConnectProject does.
         /// </summary>
         public static List<Error> Errors = new List<Error>();
 
@@ -58,6 +58,8 @@ namespace S7_1500_Redundancy_Wizard
             // A device counts as an HM when its controller is neither the master nor the standby
             // CPU and the API reports it as a controller.
             List<string> deviceNames = API.Devices.GetDeviceNames();
+            HMDevices.Clear();
+            Controllers.Clear();
 
             foreach (string devName in deviceNames)
             {
@@ -66,8 +68,7 @@ namespace S7_1500_Redundancy_Wizard
                 if (ctl != UserInputData.MasterCPUName && ctl != UserInputData.StandbyCPUName &&
                     ctl != "not a controller")
                 {
-                    // HMDevices and Controllers are appended in step. Nothing here clears them, so
-                    // each call adds to the existing entries.
+                    // HMDevices and Controllers are appended in step, after both were emptied above.
                     HMDevices.Add(devName);
                     Controllers.Add(ctl);
                 }

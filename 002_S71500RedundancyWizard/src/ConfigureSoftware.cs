@@ -72,9 +72,11 @@ namespace S7_1500_Redundancy_Wizard
                 success = false;
             }
 
-            // The block registries are emptied so nothing from an earlier project remains.
+            // The block registries and the shared-IO errors are emptied so nothing from an earlier
+            // project or run remains.
             DataBlock.ClearBlocks();
             Block.ClearBlocks();
+            ConfigureSharedIO.Errors.Clear();
 
             return success;
         }

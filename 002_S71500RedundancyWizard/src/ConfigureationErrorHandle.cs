@@ -151,8 +151,9 @@ namespace S7_1500_Redundancy_Wizard
                 }
             }
             // Once every transfer name is resolved, shared IO restarts from reading network info.
-            // Otherwise the entries left are dropped, the project is disconnected and the user
-            // corrects the Profinet name and starts again from the Configure button.
+            // Otherwise the entries left stay until ConnectProject empties them: the project is
+            // disconnected and the user corrects the Profinet name and starts again from the
+            // Configure button.
             if (ConfigureSharedIO.Errors.Count == 0)
             {
                 Working.working = true;
@@ -163,7 +164,6 @@ namespace S7_1500_Redundancy_Wizard
                 myPanel.Visibility = Visibility.Collapsed;
                 return;
             }
-            ConfigureSharedIO.Errors.Clear();
             Worker.RunWorkerAsync(new Func<bool>(() => ConfigureSoftware.Disconnect()));
             State = SharedIOState.Disconnect;
             Status.Text = "Please Correct Profinet Name";

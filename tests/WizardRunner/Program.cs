@@ -10,13 +10,16 @@ namespace WizardRunner
     /// of the redundant-IO setup or page 23 of the shared-IO setup does, but without WPF. It must
     /// sit in the wizard's folder, which is then the program's folder the steps read from.
     /// Arguments: "redundant" or "shared", then Field=Value settings of UserInputData as the pages
-    /// set them, Untick=name for a head module the user leaves unticked and Until=step to stop
-    /// after a step. It prints each step, then the CPU names and both error lists.
+    /// set them, Untick=name for a head module the user leaves unticked, Until=step to stop
+    /// after a step and Answer=name for a second pass after OK on page 23's shared-IO errors, with
+    /// name entered in every transfer-name row. It prints each step, then the CPU names and both
+    /// error lists.
     /// </summary>
     static class Program
     {
         static bool shared;
         static string until;
+        static string answer;
 
         static int Main(string[] args)
         {
@@ -29,6 +32,8 @@ namespace WizardRunner
                     unticked.Add(setting[1]);
                 else if (setting[0] == "Until")
                     until = setting[1];
+                else if (setting[0] == "Answer")
+                    answer = setting[1];
                 else
                 {
                     FieldInfo field = typeof(UserInputData).GetField(setting[0]);
@@ -36,7 +41,9 @@ namespace WizardRunner
                 }
             }
 
-            bool done = run(unticked);
+            bool done = run(unticked, true);
+            if (!done && answer != null)
+                done = again(unticked);
             Console.WriteLine("done {0}", done);
             Console.WriteLine("cpus {0}", string.Join(",", ConfigureSoftware.GetCPUNames()));
             foreach (Error error in ConfigureSoftware.Errors)
@@ -49,9 +56,9 @@ namespace WizardRunner
         /// <summary>
         /// False when a page would stop: after a step that leaves errors, or at Until.
         /// </summary>
-        static bool run(List<string> unticked)
+        static bool run(List<string> unticked, bool connect)
         {
-            if (!step("ConnectProject", ConfigureSoftware.ConnectProject) ||
+            if (connect && !step("ConnectProject", ConfigureSoftware.ConnectProject) ||
                 !step("VerifyMainControllers", ConfigureSoftware.VerifyMainControllers))
                 return false;
             if (shared)
@@ -87,6 +94,30 @@ namespace WizardRunner
             return (!shared || step("MapHMAddresses", ConfigureSharedIO.MapHMAddresses)) &&
                 step("Disconnect", ConfigureSoftware.Disconnect) &&
                 step("AlarmExport", ConfigureSoftware.AlarmExport);
+        }
+
+        /// <summary>
+        /// OK on the shared-IO errors the page shows (printed first), as Ack_Click answers them:
+        /// each transfer-name entry gets the answer and goes. With none left the page reads the
+        /// network info and goes on from VerifyMainControllers; else it disconnects, prints the
+        /// entries kept, and Configure starts again from ConnectProject.
+        /// </summary>
+        static bool again(List<string> unticked)
+        {
+            foreach (Error error in ConfigureSharedIO.Errors)
+            {
+                print("ConfigureSharedIO", error);
+                if (error.TypeofError == ErrorType.HMMasterTransferName)
+                    HMsections.MasterTransferSections[error.status] = answer;
+                if (error.TypeofError == ErrorType.HMStandbyTransferName)
+                    HMsections.StandbyTransferSections[error.status] = answer;
+            }
+            ConfigureSharedIO.Errors.RemoveAll(x => x.TypeofError == ErrorType.HMMasterTransferName || x.TypeofError == ErrorType.HMStandbyTransferName);
+            if (ConfigureSharedIO.Errors.Count == 0)
+                return step("GetControllerNetworkInfo", ConfigureSharedIO.GetControllerNetworkInfo) && run(unticked, false);
+            step("Disconnect", ConfigureSoftware.Disconnect);
+            Console.WriteLine("kept {0}", ConfigureSharedIO.Errors.Count);
+            return run(unticked, true);
         }
 
         static bool step(string name, Func<bool> job)
