@@ -98,6 +98,14 @@ namespace Tests
                 output = job.Run("redundant", "singleTransfer=True", "Until=VerifyMainControllers");
                 Assert.Empty(WizardJob.Errors(output));
             }
+            using (WizardJob job = new WizardJob())
+            {
+                // A failed export of Main stops Configure with the export's error.
+                Directory.CreateDirectory(Path.Combine(job.Program, "XML", "MasterMain.xml"));
+                string output = job.Run("redundant");
+                Assert.Contains("step Configure False", output);
+                Assert.Equal("error ConfigureSoftware ImportExportFail", string.Join(" ", WizardJob.Errors(output).Single().Split(' ').Take(3)));
+            }
         }
 
         [Fact]
@@ -206,6 +214,16 @@ namespace Tests
                 // The DB cache (at least 50 bytes), 2 output bytes and 1000 memory bytes pass 1024.
                 string output = job.Run("redundant", "LastM=1000");
                 Assert.Equal(new[] { "error ConfigureSoftware OverLoadTransfer 1052" }, WizardJob.Errors(output));
+            }
+            using (WizardJob job = new WizardJob())
+            {
+                // USER_PROGRAM_DB (30) above the range is moved into it; where the range is full
+                // it ends above it, and status is -1.
+                string output = job.Run("redundant", "DBRangeBegin=29", "DBRangeEnd=29");
+                Assert.Empty(WizardJob.Errors(output));
+                job.Edit(doc => WizardJob.AddDataBlock(doc, "PLC_Master", 29));
+                output = job.Run("redundant", "DBRangeBegin=29", "DBRangeEnd=29");
+                Assert.Contains("step Verification True status -1", output);
             }
         }
     }

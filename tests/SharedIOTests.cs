@@ -84,6 +84,51 @@ namespace Tests
         }
 
         [Fact]
+        public void HeadModulesOnTwoSubnetsOfACpuGetAnEntryEach()
+        {
+            using (WizardJob job = new WizardJob("SharedIO.ap13"))
+            {
+                // A second head module, hm2, whose master proxy is on a second subnet of PLCMaster.
+                job.Edit(doc =>
+                {
+                    XmlElement hm2 = (XmlElement)doc.DocumentElement.AppendChild(doc.SelectSingleNode("//Device[@Name='HM_1']").CloneNode(true));
+                    hm2.SetAttribute("Name", "HM_2");
+                    ((XmlElement)hm2.SelectSingleNode("DeviceItem[@Name='PLCHM']")).SetAttribute("Name", "PLCHM2");
+                    foreach (string proxy in new[] { "HM_GSD_M", "HM_GSD_S" })
+                    {
+                        XmlElement copy = (XmlElement)doc.DocumentElement.AppendChild(doc.SelectSingleNode("//Device[@Name='" + proxy + "']").CloneNode(true));
+                        copy.SetAttribute("Name", proxy + "2");
+                        foreach (XmlAttribute start in copy.SelectNodes("//Device[@Name='" + proxy + "2']//Address/@StartAddress"))
+                            start.Value = (int.Parse(start.Value) + 200).ToString();
+                    }
+                    foreach (XmlAttribute name in doc.SelectNodes("//Device[@Name='HM_2' or @Name='HM_GSD_M2' or @Name='HM_GSD_S2']//Attribute[@Name='_PUBLIC_ProfinetDeviceName']/@Value"))
+                        name.Value = "hm2";
+                    doc.SelectSingleNode("//Device[@Name='HM_GSD_M2']//Node/@Subnet").Value = "PN/IE_M2";
+                    XmlElement subnet = (XmlElement)doc.DocumentElement.InsertAfter(doc.SelectSingleNode("/Project/Subnet").CloneNode(true), doc.SelectSingleNode("/Project/Subnet[@Name='PN/IE_HM']"));
+                    subnet.SetAttribute("Name", "PN/IE_M2");
+                    XmlElement node = (XmlElement)doc.SelectSingleNode("//DeviceItem[@Name='PLCMaster']//Node");
+                    ((XmlElement)node.ParentNode.InsertAfter(node.CloneNode(true), node)).SetAttribute("Subnet", "PN/IE_M2");
+                });
+                string output = run(job);
+                Assert.Empty(WizardJob.Errors(output));
+                Assert.Contains("done True", output);
+
+                // One entry a head module, whichever of the CPU's subnets holds its proxy.
+                foreach (string cpu in new[] { "PLCMaster", "PLCStandby" })
+                {
+                    string offset = cpu == "PLCMaster" ? "1" : "2";
+                    Assert.Equal(new[] { "0=" + offset + "10", "1=" + (int.Parse(offset) + 2) + "10" }, startValues(job.Project, cpu, "IO_ADDRESSES", "IntArray"));
+                    Assert.Equal(new[] { "0=" + offset + "20", "1=" + (int.Parse(offset) + 2) + "20" }, startValues(job.Project, cpu, "ALARM_AREAS", "I_ADDRESS"));
+                }
+            }
+        }
+
+        string[] startValues(XmlDocument doc, string cpu, string db, string member)
+        {
+            return WizardJob.Block(doc, cpu, db).SelectNodes(".//i:Member[@Name='" + member + "']/i:StartValue", ns).Cast<XmlElement>().Select(x => x.GetAttribute("Path") + "=" + x.InnerText).ToArray();
+        }
+
+        [Fact]
         public void CheckHMDataReportsMissingAreasAndProxies()
         {
             using (WizardJob job = new WizardJob("SharedIO.ap13"))
@@ -145,7 +190,12 @@ namespace Tests
                 Assert.All(errors, x => Assert.StartsWith("error ConfigureSharedIO MSXferMisconfig", x));
                 Assert.Contains(errors, x => x.Contains("STANDBYQ not configured as instructed by wizard.  Should be at offset 2560 in both CPUs, project configured for 1536 in PLCMaster"));
 
-                job.Edit(doc => doc.SelectSingleNode("//Device[@Name='HM_GSD_M']//DeviceItem[@Name='MASTER_Q_IO']/Address/@StartAddress").Value = "1020");
+                job.Edit(doc =>
+                {
+                    doc.SelectSingleNode("//Device[@Name='HM_GSD_M']//DeviceItem[@Name='MASTER_Q_IO']/Address/@StartAddress").Value = "1020";
+                    // A GSD configuration name without '_' names no CPU.
+                    doc.SelectSingleNode("//Device[@Name='HM_GSD_M']//DeviceItem/@ConfigObjectTypeName").Value = "GSDML-HM-iDevice.xml";
+                });
                 Assert.Equal(new[] { "error ConfigureSharedIO IOXferOverlap 0 Module hm1.MASTER_Q_IO address Q1027 overlapping M/S transfer start at 1024" },
                     WizardJob.Errors(run(job, "Until=GetControllerNetworkInfo")));
             }

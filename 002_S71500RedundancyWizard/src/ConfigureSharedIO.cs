@@ -693,9 +693,9 @@ namespace S7_1500_Redundancy_Wizard
 
             }
 
-            if (File.Exists(Application.StartupPath + redundancyController + "_" + network + ".txt"))
+            if (File.Exists(Application.StartupPath + @"\" + redundancyController + "_" + network + ".txt"))
             {
-                File.Delete(Application.StartupPath + redundancyController + "_" + network + ".txt");
+                File.Delete(Application.StartupPath + @"\" + redundancyController + "_" + network + ".txt");
             }
 
             //write to file
@@ -1220,10 +1220,11 @@ namespace S7_1500_Redundancy_Wizard
                 DBsetter = "STANDBY_SYNC_BLOCK";
             }
 
+            int index = 0;
             foreach (string subnet in devSubnets)
             {
-                // Each subnet of the controller is scanned in its own call.
-                gsdHMSelector(subnet, hmIODB, DBsetter, iOAddressChange); 
+                // Each subnet of the controller is scanned in its own call; the index goes on.
+                gsdHMSelector(subnet, hmIODB, DBsetter, iOAddressChange, ref index); 
             }
 
             // Saved under Directories.XML\Test rather than to the DB's own path, which is where
@@ -1248,9 +1249,10 @@ namespace S7_1500_Redundancy_Wizard
                 DBsetter = "STANDBY_ALARM";
             }
 
+            int index = 0;
             foreach (string subnet in devSubnets)
             {
-                gsdHMSelector(subnet, alarmDB, DBsetter, AlarmAreasDBchange);
+                gsdHMSelector(subnet, alarmDB, DBsetter, AlarmAreasDBchange, ref index);
             }
 
             alarmDB.Save(Directories.XML + @"\Test\" + alarmDB.Name + ".xml");
@@ -1261,14 +1263,14 @@ namespace S7_1500_Redundancy_Wizard
             (String subnetName,
             TIA.DataBlock DB,
             String memBLock,
-            Func<TIA.DataBlock, string, int, string, int> DBsetter)
+            Func<TIA.DataBlock, string, int, string, int> DBsetter,
+            ref int i)
         {
             Dictionary<String, String> devProfiNamePairs = new Dictionary<String, String>();
 
             Dictionary<String, String> HMProfiNamePairs = new Dictionary<String, String>();
             
-            // The index restarts at 0 on each call, and each setter returns the next free index.
-            int i = 0;
+            // i is the caller's next free index; each setter returns the one after it.
 
             // A subnet missing from the stored list leaves the DB unchanged.
             if (subnets.Find(x => x.Name == subnetName) != null)

@@ -276,6 +276,8 @@ namespace S7_1500_Redundancy_Wizard
                     error.TypeofError = ErrorType.ImportExportFail;
                     error.device = e.Message;
                     Errors.Add(error);
+                    // Without the export there is no Main to convert.
+                    return false;
                 }
                 // The exported Main OB is rewritten as FB 2 named USER_PROGRAM, and an instance DB
                 // numbered 30 is built from its interface.
@@ -1209,7 +1211,7 @@ namespace S7_1500_Redundancy_Wizard
         private static void verifyTransferedDB()
         {
             DataBlock Block0 = GetDB("USER_PROGRAM_DB");
-            if (int.Parse(Block0.GetDBNumber()) < int.Parse(UserInputData.DBRangeBegin) && int.Parse(Block0.GetDBNumber()) <= int.Parse(UserInputData.DBRangeEnd))
+            if (int.Parse(Block0.GetDBNumber()) < int.Parse(UserInputData.DBRangeBegin) || int.Parse(Block0.GetDBNumber()) > int.Parse(UserInputData.DBRangeEnd))
             {
                 string path = Block0.Path;
                 Block0.Remove();
@@ -1221,7 +1223,7 @@ namespace S7_1500_Redundancy_Wizard
                 {
                     Block0.SetDBNumber((int.Parse(Block0.GetDBNumber()) + 1).ToString());
                 }
-                if(int.Parse(Block0.GetDBNumber()) < int.Parse(UserInputData.DBRangeBegin) && int.Parse(Block0.GetDBNumber()) <= int.Parse(UserInputData.DBRangeEnd))
+                if(int.Parse(Block0.GetDBNumber()) < int.Parse(UserInputData.DBRangeBegin) || int.Parse(Block0.GetDBNumber()) > int.Parse(UserInputData.DBRangeEnd))
                 {
                     status = -1;
                 }

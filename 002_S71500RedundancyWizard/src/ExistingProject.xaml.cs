@@ -82,8 +82,7 @@ namespace S7_1500_Redundancy_Wizard
         }
 
         /// <summary>
-        /// Focusing clears the box. Leaving it empty then stores an empty string as the range
-        /// begin.
+        /// Focusing clears the box. Leaving it empty puts the stored range begin back.
         /// </summary>
         private void DBLow_GotFocus(object sender, RoutedEventArgs e)
         {
@@ -92,6 +91,7 @@ namespace S7_1500_Redundancy_Wizard
 
         private void DBLow_LostFocus(object sender, RoutedEventArgs e)
         {
+            if (DBLow.Text == "") DBLow.Text = UserInputData.DBRangeBegin;
             UserInputData.DBRangeBegin =DBLow.Text;
         }
 
@@ -103,7 +103,7 @@ namespace S7_1500_Redundancy_Wizard
         }
 
         /// <summary>
-        /// Focusing clears the box. Leaving it empty then stores an empty string as the range end.
+        /// Focusing clears the box. Leaving it empty puts the stored range end back.
         /// </summary>
         private void DBHigh_GotFocus(object sender, RoutedEventArgs e)
         {
@@ -112,6 +112,7 @@ namespace S7_1500_Redundancy_Wizard
 
         private void DBHigh_LostFocus(object sender, RoutedEventArgs e)
         {
+            if (DBHigh.Text == "") DBHigh.Text = UserInputData.DBRangeEnd;
             UserInputData.DBRangeEnd = DBHigh.Text;
         }
 
@@ -123,15 +124,15 @@ namespace S7_1500_Redundancy_Wizard
         }
 
         /// <summary>
-        /// The dialog opens on every focus. Cancelling it blanks the box, and with no filter set
+        /// The dialog opens on every focus. Cancelling it keeps the box, and with no filter set
         /// all files are listed.
         /// </summary>
         private void File_GotFocus(object sender, RoutedEventArgs e)
         {
             Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
             dialog.DefaultExt = ".ap13";
-            dialog.ShowDialog();
-            File.Text = dialog.FileName;
+            if (dialog.ShowDialog() == true)
+                File.Text = dialog.FileName;
         }
 
         private void File_LostFocus(object sender, RoutedEventArgs e)
@@ -151,8 +152,8 @@ namespace S7_1500_Redundancy_Wizard
         {
             Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
             dialog.DefaultExt = ".ap13";
-            dialog.ShowDialog();
-            File.Text = dialog.FileName;
+            if (dialog.ShowDialog() == true)
+                File.Text = dialog.FileName;
         }
 
         private void ConfigureSoftwareButton_Click(object sender, RoutedEventArgs e)
@@ -243,13 +244,19 @@ namespace S7_1500_Redundancy_Wizard
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
             // The argument is always a Func<bool>. Its result goes to e.Result but is never read;
-            // failures are detected through the Errors lists.
+            // failures, and an exception the step throws, are detected through the Errors lists.
             e.Result = ((Func<bool>)e.Argument)();
         }
 
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            
+            if (e.Error != null)
+            {
+                Error failure = new Error();
+                failure.TypeofError = ErrorType.Connection;
+                failure.device = e.Error.Message;
+                ConfigureSoftware.Errors.Add(failure);
+            }
             // An earlier error is cleared only when both Errors lists are empty again. Both
             // machines then restart from Connect.
             if (error)

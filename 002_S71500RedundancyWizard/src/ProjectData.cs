@@ -47,10 +47,9 @@ namespace  S7_1500_Redundancy_Wizard
                 if (API.Devices.GetSubtype(device) != null && API.Devices.GetSubtype(device).Contains("GSD"))
                 {
                     // Keeps the text between the first '_' and the following '-', e.g. "a_CPU1-b"
-                    // gives "CPU1". A config name without '_' makes Split('_')[1] throw
-                    // IndexOutOfRangeException.
+                    // gives "CPU1". A config name without '_' is taken whole up to its first '-'.
                     string Name = API.Devices.GetConfigName(device);
-                    Name = Name.Split('_')[1];
+                    Name = Name.Split('_')[Name.Contains("_") ? 1 : 0];
                     Name = Name.Split('-')[0];
                     List<string> ml = API.Devices.GetModuleNames(device);
 
@@ -108,7 +107,7 @@ namespace  S7_1500_Redundancy_Wizard
                         Error err = new Error();
                         err.TypeofError = ErrorType.IOXferOverlap;
                         string profiName = API.Devices.GetProfinetName(device).ToString();
-                        err.device = string.Format("Module {0}.{1} address I{2} overlapping M/S transfer start at {3}", profiName, transferNameI, adpressSpaceI.EndAdress - 1, UserInputData.MSXferStart);
+                        err.device = string.Format("Module {0}.{1} address I{2} overlapping M/S transfer start at {3}", profiName, transferNameQ, adpressSpaceI.EndAdress - 1, UserInputData.MSXferStart);
                         ConfigureSharedIO.Errors.Add(err);
 
                     }
@@ -124,7 +123,7 @@ namespace  S7_1500_Redundancy_Wizard
                         Error err = new Error();
                         err.TypeofError = ErrorType.IOXferOverlap;
                         string profiName = API.Devices.GetProfinetName(device).ToString();
-                        err.device = string.Format("Module {0}.{1} address Q{2} overlapping M/S transfer start at {3}", profiName, transferNameQ, adpressSpaceQ.EndAdress - 1, UserInputData.MSXferStart);
+                        err.device = string.Format("Module {0}.{1} address Q{2} overlapping M/S transfer start at {3}", profiName, transferNameI, adpressSpaceQ.EndAdress - 1, UserInputData.MSXferStart);
                         ConfigureSharedIO.Errors.Add(err);
 
                     }

@@ -158,8 +158,15 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         private void Worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            //Surface any exception raised by the background task
-            Boolean taskResult = (Boolean)e.Result;
+            //Surface any exception raised by the background task as an error of the step
+            Boolean taskResult = e.Error == null && (Boolean)e.Result;
+            if (e.Error != null)
+            {
+                Error failure = new Error();
+                failure.TypeofError = ErrorType.Connection;
+                failure.device = e.Error.Message;
+                ConfigureSoftware.Errors.Add(failure);
+            }
             //Handle Errors in the Error State
             if (error && state == RedundantIOState.Error && ConfigureSoftware.Errors.Count == 0 && ConfigureSharedIO.Errors.Count == 0)
             {

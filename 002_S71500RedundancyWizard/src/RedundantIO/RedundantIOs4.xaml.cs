@@ -41,7 +41,7 @@ namespace S7_1500_Redundancy_Wizard
             MainWindow main = (MainWindow)Application.Current.MainWindow;
             try
             {
-                ((WorkWindow)main.WorkPage.Content).Next_Ready((UserInputData.MSXferStart >= MinAddress) && (UserInputData.MSXferStart <= MaxAddress));
+                ((WorkWindow)main.WorkPage.Content).Next_Ready((UserInputData.MSXferStart >= MinAddress) && (UserInputData.MSXferStart <= MaxAddress) && (UserInputData.MSXferLen >= MinLen) && (UserInputData.MSXferLen <= MaxLen));
                 // Zero means nothing has been entered yet, so the box is left empty.
                 if (UserInputData.MSXferStart == 0)
                 {

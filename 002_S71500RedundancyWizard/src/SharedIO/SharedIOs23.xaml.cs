@@ -131,6 +131,13 @@ namespace S7_1500_Redundancy_Wizard.SharedIO
         /// </summary>
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Error failure = new Error();
+                failure.TypeofError = ErrorType.Connection;
+                failure.device = e.Error.Message;
+                ConfigureSoftware.Errors.Add(failure);
+            }
             // Leaves Error only when both error lists are empty, returning to Connect.
             if (error && State == SharedIOState.Error)
             {

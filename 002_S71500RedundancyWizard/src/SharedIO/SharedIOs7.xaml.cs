@@ -44,7 +44,7 @@ namespace S7_1500_Redundancy_Wizard.SharedIO
             {
                 WorkWindow WW = (WorkWindow)MW.WorkPage.Content;
                 //setting the next step availability
-                WW.Next_Ready(!(((UserInputData.MSXferStart >= MinAddress) && (UserInputData.MSXferStart <= MaxAddress))) == false);
+                WW.Next_Ready(!(((UserInputData.MSXferStart >= MinAddress) && (UserInputData.MSXferStart <= MaxAddress) && (UserInputData.MSXferLen >= MinLen) && (UserInputData.MSXferLen <= MaxLen))) == false);
                 //setting the last input parameters
                 if (UserInputData.MSXferStart == 0)
                 {
