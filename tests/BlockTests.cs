@@ -92,7 +92,7 @@ namespace Tests
             Assert.Equal("8", reloaded.GetSetPoint("Count"));
             Assert.Equal("true", reloaded.GetSetPoint("Flag"));
             Assert.Null(reloaded.GetSetPoint("Missing"));
-            Assert.Throws<NullReferenceException>(() => reloaded.GetSetPoint("Areas"));
+            Assert.Null(reloaded.GetSetPoint("Areas"));
         }
 
         [Fact]

@@ -39,8 +39,10 @@ namespace Tests
             // Only a symbol whose last component ends the match counts.
             Assert.Null(block.Network.GetVariableReferenceID("Motor_DB", "1"));
             Assert.Null(block.Network.GetVariableReferenceID("Missing", "1"));
-            // An earlier symbol that holds only the first components of the name is passed over.
+            // An earlier symbol that holds only the first components of the name, or another
+            // component between them, is passed over.
             block.Network.AddTagReference(block, "Line_DB", "Int", "GlobalVariable", "1");
+            block.Network.AddTagReference(block, "Line_DB.Axis.Speed", "Int", "GlobalVariable", "1");
             int speed = block.Network.AddTagReference(block, "Line_DB.Speed", "Int", "GlobalVariable", "1");
             Assert.Equal(speed.ToString(), block.Network.GetVariableReferenceID("Line_DB.Speed", "1"));
         }
@@ -64,7 +66,7 @@ namespace Tests
             Assert.Equal("Contact,Contact,Coil", string.Join(",", added.Cast<XmlNode>().Take(3).Select(x => x.Attributes["Gate"].Value)));
             Assert.Null(added[0].SelectSingleNode("F:Negated", nsmgr));
             Assert.Equal("operand", added[1].SelectSingleNode("F:Negated/@Name", nsmgr).Value);
-            Assert.Equal("GlobalConstant:true", added[3].Attributes["Scope"].Value + ":" + added[3].SelectSingleNode("F:Constant/F:ConstantValue", nsmgr).InnerText);
+            Assert.Equal("LiteralConstant:true", added[3].Attributes["Scope"].Value + ":" + added[3].SelectSingleNode("F:Constant/F:ConstantValue", nsmgr).InnerText);
             Assert.Equal("31", block.Network.GetVariableReferenceID("GLOBAL_CONFIG_DB.DefaultMaster", "1"));
         }
 

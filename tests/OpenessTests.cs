@@ -23,6 +23,7 @@ namespace Tests
                 Assert.Equal(new[] { "Station_1", "ET200SP_1", "DP_Slave_1" }, p.API.Devices.GetDeviceNames());
                 Assert.Equal("PLC_1", p.API.GetControllerName(plc));
                 Assert.Equal("not a controller", p.API.GetControllerName("ET200SP_1"));
+                Assert.Equal("not a controller", p.API.GetControllerName("Unknown"));
 
                 p.API.RemoveBlock(plc, "Main", null);
                 p.API.Save();
@@ -224,11 +225,12 @@ namespace Tests
             using (TempProject p = new TempProject())
             {
                 p.API.Library.ConnectProjectLibrary();
-                Assert.Equal(new[] { "LibBlock", "LibType", "LibTags", "FolderCopy", "DeepCopy" }, p.API.Library.GetMasterCopies());
+                Assert.Equal(new[] { "LibBlock", "FolderCopy", "LibTags", "DeepCopy", "LibType" }, p.API.Library.GetMasterCopies());
 
                 // Each deeper segment is a folder inside the one before it.
                 p.API.ImportBlocksFromLibrary(plc, "DeepCopy", "/Program blocks/Library/Templates");
                 p.API.ImportBlocksFromLibrary(plc, "LibBlock", "");
+                // The data type and the tag table are master copies in library folders.
                 p.API.ImportDataTypesFromLibrary(plc, "LibType");
                 p.API.ImportTagTableFromLibrary(plc, "LibTags");
                 TIAFolder folder = new TIAFolder();
@@ -238,8 +240,6 @@ namespace Tests
                 p.API.ExportUDTs(plc, p["Lib_UDT.xml"], "Lib_UDT");
                 Assert.True(File.Exists(p["Lib_UDT.xml"]));
                 Assert.Equal(new[] { "Default tag table", "Lib tags" }, p.API.GetTagTableNames(plc));
-                // Data types and tag tables are only looked up at the top level.
-                Assert.Throws<NullReferenceException>(() => p.API.ImportDataTypesFromLibrary(plc, "FolderCopy"));
 
                 p.API.Library.ConnectGlobalLibrary(TempProject.Data("Global.al13"));
                 Assert.Equal(new[] { "GlobalCopy" }, p.API.Library.GetMasterCopies());

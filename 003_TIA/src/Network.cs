@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 
 namespace TIA
@@ -201,11 +202,12 @@ namespace TIA
         public void RemoveReference(string name, string network)
         {
 
-            // Every CallRef whose CallInfo Name matches is removed, not just the first one.
+            // Every CallRef whose CallInfo Name matches is removed, not just the first one; the
+            // list is copied first, so a removal does not end the walk.
             XmlNodeList calunitreflist = this.Block.SelectNodes(string.Format("/Document/SW.CodeBlock/ObjectList/SW.CompileUnit[{0}]/AttributeList/NetworkSource/FlgNet:FlgNet/FlgNet:Parts/FlgNet:CallRef", network), nmgr);
             if (calunitreflist != null)
             {
-                foreach (XmlNode cUnit in calunitreflist)
+                foreach (XmlNode cUnit in calunitreflist.Cast<XmlNode>().ToList())
                 {
                     XmlNode node = cUnit.SelectSingleNode("FlgNet:CallInfo", nmgr);
                     if (node != null)
@@ -298,8 +300,8 @@ namespace TIA
                     XmlNodeList components = var.SelectNodes("FlgNet:Symbol/FlgNet:Component", nmgr);
                     foreach (XmlNode comp in components)
                     {
-                        // A component that does not match the next expected name clears found. The
-                        // final state therefore depends on the last component of the symbol.
+                        // A component that does not match the next expected name clears found and
+                        // ends the symbol, so every component must match in order.
                         if (iterater < Names.Length && comp.Attributes.GetNamedItem("Name").Value == Names[iterater])
                         {
                             found = true;
@@ -308,6 +310,7 @@ namespace TIA
                         else
                         {
                             found = false;
+                            break;
                         }
                     }
                     // The first Access whose last component ended a match of all the name's
@@ -365,7 +368,7 @@ namespace TIA
         }
 
         /// <summary>
-        /// Appends an Access with scope GlobalConstant. Throws if the network has no Parts element.
+        /// Appends an Access with scope LiteralConstant. Throws if the network has no Parts element.
         /// </summary>
         private void addConstant(string type, string value, string network, int id)
         {
@@ -375,8 +378,8 @@ namespace TIA
 
             XmlAttribute attribute;
             attribute = Block.CreateAttribute("Scope");
-            // The scope is fixed here, so every constant added this way is marked GlobalConstant.
-            attribute.Value = "GlobalConstant";
+            // The scope is fixed here, so every constant added this way is marked LiteralConstant.
+            attribute.Value = "LiteralConstant";
             access.Attributes.Append(attribute);
 
             attribute = Block.CreateAttribute("Type");

@@ -219,7 +219,8 @@ namespace TIA
                 {
                     // An existing source of the same name is removed first so CreateFromFile does
                     // not clash with it; the file is then added under blockname.
-                    controller.ExternalSourceFolder.ExternalSources.Delete(controller.ExternalSourceFolder.ExternalSources.Find(blockname));
+                    if (controller.ExternalSourceFolder.ExternalSources.Find(blockname) != null)
+                        controller.ExternalSourceFolder.ExternalSources.Delete(controller.ExternalSourceFolder.ExternalSources.Find(blockname));
                     controller.ExternalSourceFolder.ExternalSources.CreateFromFile(blockname, filepath);
                 }
                 catch (Exception ex)
@@ -538,13 +539,14 @@ namespace TIA
         }
 
         /// <summary>
-        /// Returns the first device item that is a ControllerTarget, or null if there is none; an
-        /// unknown device name leaves device null, so reading DeviceItems then fails.
+        /// Returns the first device item that is a ControllerTarget, or null if there is none or
+        /// the device name is unknown.
         /// </summary>
         private ControllerTarget getController(string deviceName)
         {
                 List<string> devList = new List<string>();
                 Device device = Devices.GetDevices().Find(deviceName);
+                if (device == null) return null;
                 Siemens.Engineering.HW.IDeviceItemAggregation deviceItems = device.DeviceItems;
                 ControllerTarget controller = null;
 

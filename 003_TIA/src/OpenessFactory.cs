@@ -11,7 +11,8 @@ namespace TIA
     {
         public OpenessFactory()
         {
-            // Registered once per factory; creating several factories adds the same handler again.
+            // Registered once per factory; a handler a former factory added is taken off first.
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(myResolver);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(myResolver);
         }
 
@@ -51,12 +52,15 @@ namespace TIA
             {
                 rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Siemens\Automation\_InstalledSW\TIAP13\TIA_Opns");
             }
-            if (rk == null || rk.GetValue("Path") == null)
+            using (rk)
             {
-                // Returning null lets the runtime raise its usual load error.
-                return null;
+                if (rk == null || rk.GetValue("Path") == null)
+                {
+                    // Returning null lets the runtime raise its usual load error.
+                    return null;
+                }
+                strTempAssmbPath = Path.Combine(rk.GetValue("Path").ToString(), @"PublicAPI\V13 SP1", shortName);
             }
-            strTempAssmbPath = Path.Combine(rk.GetValue("Path").ToString(), @"PublicAPI\V13 SP1", shortName);
             if (File.Exists(strTempAssmbPath))
             {
                 return (Assembly.LoadFrom(strTempAssmbPath));

@@ -194,9 +194,8 @@ namespace TIA
                     {
                         if (member.Attributes.GetNamedItem("Name").Value == Attribuite)
                         {
-                            // A member without a StartValue node makes this call fail instead of
-                            // returning null.
-                            return member.SelectSingleNode("Data:StartValue", nsmgr).InnerText;
+                            // A member without a StartValue node gives null.
+                            return member.SelectSingleNode("Data:StartValue", nsmgr)?.InnerText;
                         }
                     }
                 }

@@ -106,13 +106,16 @@ namespace TIA
         }
 
         /// <summary>
-        /// These two methods look only at top-level master copies, so a name inside a subfolder
-        /// gives null and CopyTo fails.
+        /// These two methods look at the top-level master copies first and then, as
+        /// ImportBlocksFromLibrary does, through the folders; a name found nowhere makes CopyTo fail.
         /// </summary>
         public void ImportDataTypesFromLibrary(ControllerTarget controller, string masterCopyName)
         {
             ControllerDatatypeSystemFolder folder = controller.ControllerDatatypeFolder;
             MasterCopy masterCopy = Library.MasterCopyFolder.MasterCopies.Find(masterCopyName);
+            foreach (MasterCopyUserFolder userFolder in Library.MasterCopyFolder.Folders)
+                if (masterCopy == null)
+                    masterCopy = getMasterCopy(masterCopyName, userFolder);
             IList<IEngineeringObject> engObjects = masterCopy.CopyTo(folder, MasterCopyMode.Default);
             
         }
@@ -120,6 +123,9 @@ namespace TIA
         public void ImportTagTableFromLibrary(ControllerTarget controller, string masterCopyName)
         {
             MasterCopy masterCopy = Library.MasterCopyFolder.MasterCopies.Find(masterCopyName);
+            foreach (MasterCopyUserFolder userFolder in Library.MasterCopyFolder.Folders)
+                if (masterCopy == null)
+                    masterCopy = getMasterCopy(masterCopyName, userFolder);
             IList<IEngineeringObject> engObjects = masterCopy.CopyTo(controller.ControllerTagFolder, MasterCopyMode.Default);
         }
 
