@@ -77,7 +77,7 @@ namespace Tests
             Assert.False(Directory.Exists(portal));
 
             register("\"" + portal + "\\bin\\Siemens.Automation.Portal.exe\"");
-            Assert.Contains("command not executed", run("install"));
+            Assert.Contains("command not executed", run());
             Assert.False(File.Exists(installed));
         }
     }

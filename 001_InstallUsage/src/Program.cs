@@ -21,8 +21,9 @@ namespace InstallUsage
             Console.WriteLine("InstallUsage (C) Copyright 2017 Example Corp, all rights reserved.");
             Console.WriteLine("Part of SR1500WizardSetup, copies SiemensTIAOpennessUsage.xml file from cwd to subdirectory of TIA Portal installation directory.");
 
-            // With fewer than two arguments sCmdLine stays empty, so no install or remove happens.
-            if ((args != null) && (args.Length >= 2))
+            // Without arguments sCmdLine stays empty, so no install or remove happens; with the
+            // command alone the file is taken from the current directory.
+            if ((args != null) && (args.Length >= 1))
             {
                 sCmdLine = args[0].ToLower();
                 // for now, concatenate remaining command line args that could be paths
