@@ -219,8 +219,9 @@ namespace TIA
                 {
                     // An existing source of the same name is removed first so CreateFromFile does
                     // not clash with it; the file is then added under blockname.
-                    if (controller.ExternalSourceFolder.ExternalSources.Find(blockname) != null)
-                        controller.ExternalSourceFolder.ExternalSources.Delete(controller.ExternalSourceFolder.ExternalSources.Find(blockname));
+                    ExternalSource existing = controller.ExternalSourceFolder.ExternalSources.Find(blockname);
+                    if (existing != null)
+                        controller.ExternalSourceFolder.ExternalSources.Delete(existing);
                     controller.ExternalSourceFolder.ExternalSources.CreateFromFile(blockname, filepath);
                 }
                 catch (Exception ex)
