@@ -315,9 +315,8 @@ namespace TIA
             ControllerTarget controller = getController(deviceName);
             if (controller != null)
             {
-               // The compiler result is kept in a local and never read, so compile errors do not
-               // surface to the caller.
-               CompilerResult result =  controller.ProgramblockFolder.Compile(default(BuildOptions));
+               // The compiler result is not read, so compile errors do not surface to the caller.
+               controller.ProgramblockFolder.Compile(default(BuildOptions));
             }
         }
 
@@ -545,7 +544,6 @@ namespace TIA
         /// </summary>
         private ControllerTarget getController(string deviceName)
         {
-                List<string> devList = new List<string>();
                 Device device = Devices.GetDevices().Find(deviceName);
                 if (device == null) return null;
                 Siemens.Engineering.HW.IDeviceItemAggregation deviceItems = device.DeviceItems;
@@ -553,7 +551,6 @@ namespace TIA
 
                 foreach (var deviceItem in deviceItems)
                 {
-                    var deviceNm = deviceItem.Name;
                     controller = deviceItem as ControllerTarget;
                     if(controller != null)
                     {

@@ -147,7 +147,6 @@ namespace TIA
             {
                 foreach (IDeviceItem devItem2 in devItem.DeviceItems)
                 {
-                    string dummy = devItem2.Name;
                     if (devItem2.ConfigObjectTypeName.ToLower().Contains(@"\cpu\ie\interface"))
                     {
                         foreach (InternalDeviceItem intItem in devItem2.InternalDeviceItems)
@@ -168,7 +167,6 @@ namespace TIA
                                             // e.g. a start of 100 with 64 bits gives 108.
                                             space.EndAdress = addrObj.StartAddress + addrObj.Length / 8;
                                             space.type = addrObj.IoType;
-                                            int partner = addrObj.ProcessImagePartNumber;
                                             addr.Add(space);
                                         }
                                     }//foreach idevice.intdeviceItems
@@ -209,7 +207,6 @@ namespace TIA
         {
             Device device = GetDevices().Find(deviceName);
             object temp = null;
-            List<AddressSpace> addr = new List<AddressSpace>();
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
@@ -220,20 +217,13 @@ namespace TIA
                     {
                         foreach (InternalDeviceItem intItem in devItem2.InternalDeviceItems)
                         {
-                            string intIname = intItem.Name;
-                            var a = intItem.GetAttributeNames(AttributeAccessMode.Read);
                             if (intItem.Name.Contains("IODevice"))
                                 temp = intItem.GetAttribute("PnStationNumber");
                         }
                     }
                 }
             }
-            if (temp != null)
-            {
-                return temp;
-            }
-            else
-                return null;
+            return temp;
         }
 
 
@@ -274,7 +264,6 @@ namespace TIA
         {
             Device device = GetDevices().Find(deviceName);
             object temp = null;
-            List<AddressSpace> addr = new List<AddressSpace>();
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
@@ -312,7 +301,6 @@ namespace TIA
         {
             Device device = GetDevices().Find(deviceName);
             object temp = null;
-            List<AddressSpace> addr = new List<AddressSpace>();
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
@@ -325,7 +313,6 @@ namespace TIA
                         // This assumes each such interface has at least one node. An empty Nodes
                         // collection throws here.
                         Node node = devItem2.Nodes[0];
-                        var a = node.GetAttributeNames(AttributeAccessMode.Read);
                         temp = node.GetAttribute("_PUBLIC_ProfinetDeviceName");
                     }
                 }
@@ -337,7 +324,6 @@ namespace TIA
         {
             Device device = GetDevices().Find(deviceName);
             string type = null;
-            List<AddressSpace> addr = new List<AddressSpace>();
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
@@ -362,7 +348,6 @@ namespace TIA
         {
             Device device = GetDevices().Find(deviceName);
             string type = null;
-            List<AddressSpace> addr = new List<AddressSpace>();
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
@@ -386,7 +371,6 @@ namespace TIA
         public string GetProfibusIOName(string deviceName)
         {
             Device device = GetDevices().Find(deviceName);
-            object temp = -1;
             string intference = null;
 
             foreach (IDeviceItem devItem in device.DeviceItems)

@@ -20,11 +20,9 @@ namespace TIA
         /// <param name="blockName"></param>
         public static void ExportBlocks(ControllerTarget controller, string path, string blockName)
         {
-            bool result = false;
-
             // User folders are searched first. The root program block folder is tried only when no
             // user folder holds the block.
-            result = export(controller, blockName, path);
+            bool result = export(controller, blockName, path);
             if (!result)
             {
                 // Find may return null, and exportBlock then does nothing, so an unknown block
@@ -75,7 +73,7 @@ namespace TIA
                 {
                     //check if subfolders exist and create them otherwise
                     folder = sysFolder.Folders.Find(folders[2]);
-                    ProgramblockUserFolder prefolder = null;
+                    ProgramblockUserFolder prefolder;
                     if (folder == null)
                         sysFolder.Folders.Create(folders[2]);
                     folder = sysFolder.Folders.Find(folders[2]);
@@ -86,17 +84,15 @@ namespace TIA
                         if (prefolder == null)
                             folder.Folders.Create(folders[i]);
                         folder = folder.Folders.Find(folders[i]);
-
-                        prefolder = null;
                     }
                     // ImportOptions.Override replaces a block with the same name.
-                    var block = folder.Blocks.Import(path, ImportOptions.Override);
+                    folder.Blocks.Import(path, ImportOptions.Override);
                 }
                 else
                 {
                     try
                     {
-                        var block = sysFolder.Blocks.Import(path, ImportOptions.Override);
+                        sysFolder.Blocks.Import(path, ImportOptions.Override);
                     }
                     catch (Exception x)
                     {
@@ -108,7 +104,7 @@ namespace TIA
             {
                 try
                 {
-                    var block = controller.ProgramblockFolder.Blocks.Import(path, ImportOptions.Override);
+                    controller.ProgramblockFolder.Blocks.Import(path, ImportOptions.Override);
                 }
                 catch (Exception x)
                 {
@@ -202,7 +198,7 @@ namespace TIA
             {
 
                 // All system blocks are imported into the first system component folder only.
-                IList<IBlock> blocks = controller.ProgramblockFolder.SystemFolder.Folders[0].Blocks.Import(path, ImportOptions.Override);
+                controller.ProgramblockFolder.SystemFolder.Folders[0].Blocks.Import(path, ImportOptions.Override);
             }
             catch (Exception x)
             {

@@ -79,7 +79,7 @@ namespace TIA
             if (segments.Length <= 2)
             {
                 ProgramblockSystemFolder folder = controller.ProgramblockFolder;
-                IList<IEngineeringObject> engObjects = masterCopy.CopyTo(folder, MasterCopyMode.Default);
+                masterCopy.CopyTo(folder, MasterCopyMode.Default);
             }
             else
             {
@@ -99,9 +99,8 @@ namespace TIA
                     }
                     tempFolder = folder.Folders.Find(segments[i]);
                     folder = tempFolder;
-                    tempFolder = null;
                 }
-                IList<IEngineeringObject> engObjects = masterCopy.CopyTo(folder, MasterCopyMode.Default);
+                masterCopy.CopyTo(folder, MasterCopyMode.Default);
             }
         }
 
@@ -116,7 +115,7 @@ namespace TIA
             foreach (MasterCopyUserFolder userFolder in Library.MasterCopyFolder.Folders)
                 if (masterCopy == null)
                     masterCopy = getMasterCopy(masterCopyName, userFolder);
-            IList<IEngineeringObject> engObjects = masterCopy.CopyTo(folder, MasterCopyMode.Default);
+            masterCopy.CopyTo(folder, MasterCopyMode.Default);
             
         }
 
@@ -126,7 +125,7 @@ namespace TIA
             foreach (MasterCopyUserFolder userFolder in Library.MasterCopyFolder.Folders)
                 if (masterCopy == null)
                     masterCopy = getMasterCopy(masterCopyName, userFolder);
-            IList<IEngineeringObject> engObjects = masterCopy.CopyTo(controller.ControllerTagFolder, MasterCopyMode.Default);
+            masterCopy.CopyTo(controller.ControllerTagFolder, MasterCopyMode.Default);
         }
 
 
