@@ -206,24 +206,24 @@ namespace TIA
         public object GetIDeviceNumber(string deviceName)
         {
             Device device = GetDevices().Find(deviceName);
-            object temp = null;
+            object number = null;
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
                 foreach (IDeviceItem devItem2 in devItem.DeviceItems)
                 {
-                    string dummy = devItem2.Name;
-                    if (dummy.ToLower().Contains("inet"))
+                    string itemName = devItem2.Name;
+                    if (itemName.ToLower().Contains("inet"))
                     {
                         foreach (InternalDeviceItem intItem in devItem2.InternalDeviceItems)
                         {
                             if (intItem.Name.Contains("IODevice"))
-                                temp = intItem.GetAttribute("PnStationNumber");
+                                number = intItem.GetAttribute("PnStationNumber");
                         }
                     }
                 }
             }
-            return temp;
+            return number;
         }
 
 
@@ -263,14 +263,14 @@ namespace TIA
         public object GetDeviceNumber(string deviceName)
         {
             Device device = GetDevices().Find(deviceName);
-            object temp = null;
+            object number = null;
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
                 foreach (IDeviceItem devItem2 in devItem.DeviceItems)
                 {
-                    string dummy = devItem2.Name;
-                    if (dummy.ToLower().Contains("inet") || dummy.ToLower().Contains("interface"))
+                    string itemName = devItem2.Name;
+                    if (itemName.ToLower().Contains("inet") || itemName.ToLower().Contains("interface"))
                     {
                         foreach (InternalDeviceItem intItem in devItem2.InternalDeviceItems)
                         {
@@ -279,18 +279,18 @@ namespace TIA
                             if (intSname.Contains(".CPU"))
                             {
                                 if (intIname.Contains("Controller"))
-                                    temp = intItem.GetAttribute("PnStationNumber");
+                                    number = intItem.GetAttribute("PnStationNumber");
                             }
                             else
                             {
                                 if (intIname.Contains("IODevice_PROFINET"))
-                                    temp = intItem.GetAttribute("PnStationNumber");
+                                    number = intItem.GetAttribute("PnStationNumber");
                             }
                         }
                     }
                 }
             }
-            return temp;
+            return number;
         }
 
         /// <summary>
@@ -300,24 +300,24 @@ namespace TIA
         public object GetProfinetName(string deviceName)
         {
             Device device = GetDevices().Find(deviceName);
-            object temp = null;
+            object name = null;
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
                 foreach (IDeviceItem devItem2 in devItem.DeviceItems)
                 {
-                    string dummy = devItem2.Name;
-                    Console.WriteLine("TIA.ProjectDevices.GetProfinetName-->{0}.deviceItems[{1}].deviceItems[{2}].DeviceItemType = {3}", deviceName, devItem.Name, dummy, devItem2.DeviceItemType.ToString());
+                    string itemName = devItem2.Name;
+                    Console.WriteLine("TIA.ProjectDevices.GetProfinetName-->{0}.deviceItems[{1}].deviceItems[{2}].DeviceItemType = {3}", deviceName, devItem.Name, itemName, devItem2.DeviceItemType.ToString());
                     if (devItem2.DeviceItemType.ToString().Contains("Interface") && !devItem2.DeviceItemType.ToString().Contains("MastersystemCarrier"))
                     {
                         // This assumes each such interface has at least one node. An empty Nodes
                         // collection throws here.
                         Node node = devItem2.Nodes[0];
-                        temp = node.GetAttribute("_PUBLIC_ProfinetDeviceName");
+                        name = node.GetAttribute("_PUBLIC_ProfinetDeviceName");
                     }
                 }
             }
-            return temp;
+            return name;
         }
 
         public string GetConfigName(string deviceName)
@@ -329,8 +329,8 @@ namespace TIA
             {
                 foreach (IDeviceItem devItem2 in devItem.DeviceItems)
                 {
-                    string dummy = devItem2.Name;
-                    if (dummy.ToLower().Contains(@"interface"))
+                    string itemName = devItem2.Name;
+                    if (itemName.ToLower().Contains(@"interface"))
                     {
                         {
                             type = devItem2.ConfigObjectTypeName;
@@ -353,8 +353,8 @@ namespace TIA
             {
                 foreach (IDeviceItem devItem2 in devItem.DeviceItems)
                 {
-                    string dummy = devItem2.Name;
-                    if (dummy.ToLower().Contains(@"interface"))
+                    string itemName = devItem2.Name;
+                    if (itemName.ToLower().Contains(@"interface"))
                     {
                         {
                             type = devItem2.Subtype;
@@ -371,17 +371,17 @@ namespace TIA
         public string GetProfibusIOName(string deviceName)
         {
             Device device = GetDevices().Find(deviceName);
-            string intference = null;
+            string masterSystem = null;
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
                 //If it is a profibus master, this it the 'MasterSystem_Profibus'
                 if ((long)devItem.DeviceItemType == 10242L)
                 {
-                    intference = devItem.Name;
+                    masterSystem = devItem.Name;
                 }
             }
-            return intference;
+            return masterSystem;
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace TIA
         public int GetProfiAddress(string deviceName)
         {
             Device device = GetDevices().Find(deviceName);
-            object temp = -1;
+            object address = -1;
 
             foreach (IDeviceItem devItem in device.DeviceItems)
             {
@@ -399,13 +399,13 @@ namespace TIA
                 {
                     if (node.GetAttributeNames(AttributeAccessMode.Read).Contains("NodePBMpiAddress"))
                     {
-                        temp = node.GetAttribute("NodePBMpiAddress");
+                        address = node.GetAttribute("NodePBMpiAddress");
                         break;
                     }
                 }
             }
             // The attribute value is parsed from its string form, so it must be an integer.
-            return int.Parse(temp.ToString());
+            return int.Parse(address.ToString());
         }
 
         /// <summary>

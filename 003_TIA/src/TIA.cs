@@ -342,10 +342,10 @@ namespace TIA
             bool success = true;
             // MemoryLayout is set to Standard even when some of the nodes below are missing.
             doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList/MemoryLayout").InnerText = "Standard";
-            XmlNode DownloadWithoutReinit = doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList/DownloadWithoutReinit");
-            if (DownloadWithoutReinit != null)
+            XmlNode node = doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList/DownloadWithoutReinit");
+            if (node != null)
             {
-                doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList").RemoveChild(DownloadWithoutReinit);
+                doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList").RemoveChild(node);
             }
             else
             {
@@ -354,20 +354,20 @@ namespace TIA
                 success = false;
             }
 
-            DownloadWithoutReinit = doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList/MemoryReserve");
-            if (DownloadWithoutReinit != null)
+            node = doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList/MemoryReserve");
+            if (node != null)
             {
-                doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList").RemoveChild(DownloadWithoutReinit);
+                doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList").RemoveChild(node);
             }
             else
             {
                 success = false;
             }
 
-            DownloadWithoutReinit = doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList/IsRetainMemResEnabled");
-            if (DownloadWithoutReinit != null)
+            node = doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList/IsRetainMemResEnabled");
+            if (node != null)
             {
-                doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList").RemoveChild(DownloadWithoutReinit);
+                doc.SelectSingleNode("/Document/SW.DataBlock/AttributeList").RemoveChild(node);
             }
             else
             {
@@ -449,12 +449,12 @@ namespace TIA
                         {
                             int loc1 = Section.Attributes.GetNamedItem("Datatype").Value.IndexOf(']');
                             int loc2 = Section.Attributes.GetNamedItem("Datatype").Value.IndexOf("..");
-                            string arraystarts = Section.Attributes.GetNamedItem("Datatype").Value;
-                            arraystarts = arraystarts.Remove(loc1);
-                            arraystarts = arraystarts.Remove(0, loc2 + 2);
+                            string upperBound = Section.Attributes.GetNamedItem("Datatype").Value;
+                            upperBound = upperBound.Remove(loc1);
+                            upperBound = upperBound.Remove(0, loc2 + 2);
                             int loc0 = Section.Attributes.GetNamedItem("Datatype").Value.IndexOf('[');
                             int lower = int.Parse(Section.Attributes.GetNamedItem("Datatype").Value.Substring(loc0 + 1, loc2 - loc0 - 1));
-                            typesize = typesize * (int.Parse(arraystarts) - lower + 1);
+                            typesize = typesize * (int.Parse(upperBound) - lower + 1);
                             // Offset and PaddedSize are in bits, hence the division by 8 with
                             // rounding up.
                             size = (int)Math.Ceiling((offeset + typesize) / BITS);

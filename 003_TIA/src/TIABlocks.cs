@@ -234,18 +234,18 @@ namespace TIA
         /// path has no extension: SCL blocks also get path + ".scl" as generated source, and every
         /// block gets path + ".xml", including read-only data.
         /// </summary>
-        private static void exportBlock(IBlock blocks, ControllerTarget controller, string blockname, string path)
+        private static void exportBlock(IBlock block, ControllerTarget controller, string blockname, string path)
         {
             Console.WriteLine("Exporting " + blockname);
 
-            if (blocks != null)
+            if (block != null)
             {
 
-                if (blocks.ProgrammingLanguage == ProgrammingLanguage.SCL)
+                if (block.ProgrammingLanguage == ProgrammingLanguage.SCL)
                 {
                     try
                     {
-                        controller.ProgramblockFolder.GenerateSourceFromBlocks(new IBlock[] { blocks }, path + ".scl");
+                        controller.ProgramblockFolder.GenerateSourceFromBlocks(new IBlock[] { block }, path + ".scl");
                     }
                     catch (Exception x)
                     {
@@ -255,7 +255,7 @@ namespace TIA
 
                 try
                 {
-                    blocks.Export(path + ".xml", ExportOptions.WithDefaults | ExportOptions.WithReadOnly);
+                    block.Export(path + ".xml", ExportOptions.WithDefaults | ExportOptions.WithReadOnly);
                 }
                 catch (Exception x)
                 {
@@ -278,16 +278,16 @@ namespace TIA
             {
                 if (folder.Folders.Count != 0)
                 {
-                    bool temp;
+                    bool found;
                     try
                     {
-                        temp = export(folder, blockname, path, controller);
+                        found = export(folder, blockname, path, controller);
                     }
                     catch (Exception x)
                     {
                         throw (x);
                     }
-                    if (temp)
+                    if (found)
                         return true;
                 }
                 if (folder.Blocks.Find(blockname) != null)
@@ -315,16 +315,16 @@ namespace TIA
             {
                 if (userFolders.Folders.Count != 0)
                 {
-                    bool temp;
+                    bool found;
                     try
                     {
-                        temp = export(userFolders, blockname, path, controller);
+                        found = export(userFolders, blockname, path, controller);
                     }
                     catch (Exception x)
                     {
                         throw (x);
                     }
-                    if (temp)
+                    if (found)
                     {
                         return true;
                     }
@@ -390,15 +390,15 @@ namespace TIA
 
             foreach (ProgramblockUserFolder fold in folders)
             {
-                TIAFolder temp = new TIAFolder();
-                temp.Name = fold.Name;
+                TIAFolder subFolder = new TIAFolder();
+                subFolder.Name = fold.Name;
                 IBlockAggregation blocks = fold.Blocks;
                 foreach (IBlock block in blocks)
                 {
-                    temp.AddBlockNames(block.Name);
+                    subFolder.AddBlockNames(block.Name);
                 }
-                getSubFolders(fold, ref temp);
-                folder.AddSubFolder(temp);
+                getSubFolders(fold, ref subFolder);
+                folder.AddSubFolder(subFolder);
             }
         }
 
@@ -406,15 +406,15 @@ namespace TIA
         {
             foreach (ProgramblockUserFolder fold in userFolders.Folders)
             {
-                TIAFolder temp = new TIAFolder();
-                temp.Name = fold.Name;
+                TIAFolder subFolder = new TIAFolder();
+                subFolder.Name = fold.Name;
                 IBlockAggregation blocks = fold.Blocks;
                 foreach (IBlock block in blocks)
                 {
-                    temp.AddBlockNames(block.Name);
+                    subFolder.AddBlockNames(block.Name);
                 }
-                getSubFolders(fold, ref temp);
-                folder.AddSubFolder(temp);
+                getSubFolders(fold, ref subFolder);
+                folder.AddSubFolder(subFolder);
             }
         }
         #endregion

@@ -11,12 +11,12 @@ namespace TIA
 	/// </summary>
     public class TIAFolder
     {
+        List<TIAFolder> subFolders;
+        List<string> blockNames;
         /// <summary>
         /// Shared by every TIAFolder, so a search run from one tree and read from another would see
         /// the same buffer. GetPath resets it to an empty string after each search.
         /// </summary>
-        List<TIAFolder> subFolders;
-        List<string> blockNames;
         static string path;
 
         /// <summary>
@@ -222,9 +222,9 @@ namespace TIA
         internal void buildXml(ref XmlDocument doc)
         {
             XmlElement folder = doc.CreateElement("Folder");
-            XmlAttribute rerum = doc.CreateAttribute("Name");
-            rerum.Value = this.Name;
-            folder.Attributes.Append(rerum);
+            XmlAttribute nameAttribute = doc.CreateAttribute("Name");
+            nameAttribute.Value = this.Name;
+            folder.Attributes.Append(nameAttribute);
             
             // Blocks are written before subfolders. Load accepts either order.
             foreach (string block in blockNames)
@@ -248,9 +248,9 @@ namespace TIA
         internal void buildXml(ref XmlDocument doc, ref XmlElement Folder)
         {
             XmlElement folder = doc.CreateElement("Folder");
-            XmlAttribute rerum = doc.CreateAttribute("Name");
-            rerum.Value = this.Name;
-            folder.Attributes.Append(rerum);
+            XmlAttribute nameAttribute = doc.CreateAttribute("Name");
+            nameAttribute.Value = this.Name;
+            folder.Attributes.Append(nameAttribute);
 
             foreach (string block in blockNames) 
             {
