@@ -14,7 +14,7 @@ namespace TIA
         /// Elements created for the network body must use this namespace, or the FlgNet: queries
         /// below will not find them.
         /// </summary>
-        const string NetworkNameSpace = "http://www.siemens.com/automation/Openness/SW/NetworkSource/FlgNet/v1";
+        const string NetworkNameSpace = TIAConstants.NetworkNameSpace;
 
         XmlDocument Block;
         XmlNamespaceManager nmgr;

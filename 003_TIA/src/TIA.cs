@@ -120,7 +120,7 @@ namespace TIA
                     nsmgr = new XmlNamespaceManager(doc.NameTable);
                     // Every interface query uses the "Data" prefix, so nsmgr must exist, which
                     // only a successful LoadDB gives.
-                    nsmgr.AddNamespace("Data", "http://www.siemens.com/automation/Openness/SW/Interface/v1");
+                    nsmgr.AddNamespace("Data", TIAConstants.InterfaceNameSpace);
                 }
                 else // since this block doesn't throw error, it assumes that the data is being overwritten.
                 {
@@ -133,7 +133,7 @@ namespace TIA
                         success = true;
                         doc = Doc;
                         nsmgr = new XmlNamespaceManager(doc.NameTable);
-                        nsmgr.AddNamespace("Data", "http://www.siemens.com/automation/Openness/SW/Interface/v1");
+                        nsmgr.AddNamespace("Data", TIAConstants.InterfaceNameSpace);
                     }
                 }
             }
@@ -167,7 +167,7 @@ namespace TIA
                             }
                             // The new node is created in the interface namespace so that later
                             // "Data:StartValue" queries find it.
-                            XmlElement startValue = doc.CreateElement("StartValue", "http://www.siemens.com/automation/Openness/SW/Interface/v1");
+                            XmlElement startValue = doc.CreateElement("StartValue", TIAConstants.InterfaceNameSpace);
                             startValue.InnerText = value;
                             member.AppendChild(startValue);
                             success = true;
@@ -261,7 +261,7 @@ namespace TIA
                             }
                         }
                     }
-                    XmlNode startValue = doc.CreateElement("StartValue", "http://www.siemens.com/automation/Openness/SW/Interface/v1");
+                    XmlNode startValue = doc.CreateElement("StartValue", TIAConstants.InterfaceNameSpace);
                     XmlAttribute attr = doc.CreateAttribute("Path");
                     attr.Value = index;
                     startValue.Attributes.Append(attr);
@@ -298,7 +298,7 @@ namespace TIA
                             }
                         }
                     }
-                    XmlNode startValue = doc.CreateElement("StartValue", "http://www.siemens.com/automation/Openness/SW/Interface/v1");
+                    XmlNode startValue = doc.CreateElement("StartValue", TIAConstants.InterfaceNameSpace);
                     XmlAttribute attr = doc.CreateAttribute("Path");
                     attr.Value = index;
                     startValue.Attributes.Append(attr);
