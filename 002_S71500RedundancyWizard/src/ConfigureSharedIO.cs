@@ -658,18 +658,18 @@ namespace S7_1500_Redundancy_Wizard
                 network = network.Remove(network.IndexOf('\\'));
             }
 
-            string muxReadSection = HMsections.MasterTransferSections[1];
+            string muxReadSection = HMsections.MasterTransferSections[HMsections.I];
             string redundancyController = UserInputData.MasterCPUName;
             if (type == Controller.Standby)  //if the head module belongs to standby then change the transfer section to standby
             {
-                muxReadSection = HMsections.StandbyTransferSections[1];
+                muxReadSection = HMsections.StandbyTransferSections[HMsections.I];
                 redundancyController = UserInputData.StandbyCPUName;
             }
 
-            string muxWriteSection = HMsections.MasterTransferSections[0];
+            string muxWriteSection = HMsections.MasterTransferSections[HMsections.Q];
             if (type == Controller.Standby)
             {
-                muxWriteSection = HMsections.StandbyTransferSections[0];
+                muxWriteSection = HMsections.StandbyTransferSections[HMsections.Q];
             }
 
 
@@ -815,7 +815,7 @@ namespace S7_1500_Redundancy_Wizard
 
         /// <summary>
         /// Writes sizes, offsets and cache DB numbers into HM_CONFIG. Transfer sections are indexed
-        /// 0 write (Q), 1 read (I), 2 sync and 3 alarm, for master and standby alike. Each Find
+        /// Q (write), I (read), SYNC and ALARM, for master and standby alike. Each Find
         /// assumes its section exists, and CheckHMData reports it when it does not.
         /// </summary>
         static private void configHMConfigDB()
@@ -837,21 +837,21 @@ namespace S7_1500_Redundancy_Wizard
                 db.SetPoint("LOCAL_Q_OFFSET", UserInputData.LocalQ.StartAdress.ToString());
 
                 //idevice transfer area addresses
-                db.SetPoint("IDEVICE_MASTER_Q_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.MasterTransferSections[0]).StartAdress.ToString());
+                db.SetPoint("IDEVICE_MASTER_Q_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.MasterTransferSections[HMsections.Q]).StartAdress.ToString());
 
-                db.SetPoint("IDEVICE_MASTER_I_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.MasterTransferSections[1]).StartAdress.ToString());
+                db.SetPoint("IDEVICE_MASTER_I_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.MasterTransferSections[HMsections.I]).StartAdress.ToString());
 
-                db.SetPoint("IDEVICE_STANDBY_Q_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.StandbyTransferSections[0]).StartAdress.ToString());
+                db.SetPoint("IDEVICE_STANDBY_Q_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.StandbyTransferSections[HMsections.Q]).StartAdress.ToString());
 
-                db.SetPoint("IDEVICE_STANDBY_I_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.StandbyTransferSections[1]).StartAdress.ToString());
+                db.SetPoint("IDEVICE_STANDBY_I_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.StandbyTransferSections[HMsections.I]).StartAdress.ToString());
 
-                db.SetPoint("IDEVICE_MASTER_SYNC_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.MasterTransferSections[2]).StartAdress.ToString());
+                db.SetPoint("IDEVICE_MASTER_SYNC_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.MasterTransferSections[HMsections.SYNC]).StartAdress.ToString());
 
-                db.SetPoint("IDEVICE_STANDBY_SYNC_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.StandbyTransferSections[2]).StartAdress.ToString());
+                db.SetPoint("IDEVICE_STANDBY_SYNC_OFFSET", UserInputData.Addresses.Find(x => x.Name == HMsections.StandbyTransferSections[HMsections.SYNC]).StartAdress.ToString());
 
-                db.SetPoint("MASTER_ALARM", UserInputData.Addresses.Find(x => x.Name == HMsections.MasterTransferSections[3]).StartAdress.ToString());
+                db.SetPoint("MASTER_ALARM", UserInputData.Addresses.Find(x => x.Name == HMsections.MasterTransferSections[HMsections.ALARM]).StartAdress.ToString());
 
-                db.SetPoint("STANDBY_ALARM", UserInputData.Addresses.Find(x => x.Name == HMsections.StandbyTransferSections[3]).StartAdress.ToString());
+                db.SetPoint("STANDBY_ALARM", UserInputData.Addresses.Find(x => x.Name == HMsections.StandbyTransferSections[HMsections.ALARM]).StartAdress.ToString());
 
                 //set DB numbers
                 try

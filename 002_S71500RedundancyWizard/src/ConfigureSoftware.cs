@@ -113,9 +113,9 @@ namespace S7_1500_Redundancy_Wizard
             else
             {
                 List<AddressSpace> addressSpaces = API.Devices.GetIDeviceSpace(name);
-                // Names are compared without regard to case. A missing section 1 is recorded with
-                // status 2, and a missing section 0 with status 1.
-                if(addressSpaces.Find(x=>x.Name.ToLower() == MainSections.MasterTransferSections[1].ToLower()) == null)
+                // Names are compared without regard to case. A missing I section is recorded with
+                // status 2, and a missing Q section with status 1.
+                if(addressSpaces.Find(x=>x.Name.ToLower() == MainSections.MasterTransferSections[MainSections.I].ToLower()) == null)
                 {
                     Error error = new Error();
                     error.TypeofError = ErrorType.CantFindMasterTransfer;
@@ -123,7 +123,7 @@ namespace S7_1500_Redundancy_Wizard
                     error.status = 2;
                     Errors.Add(error);
                 }
-                if (addressSpaces.Find(x => x.Name.ToLower() == MainSections.MasterTransferSections[0].ToLower()) == null)
+                if (addressSpaces.Find(x => x.Name.ToLower() == MainSections.MasterTransferSections[MainSections.Q].ToLower()) == null)
                 {
                     Error error = new Error();
                     error.TypeofError = ErrorType.CantFindMasterTransfer;
@@ -143,7 +143,7 @@ namespace S7_1500_Redundancy_Wizard
             else
             {
                 List<AddressSpace> addressSpaces = API.Devices.GetIDeviceSpace(name);
-                if (addressSpaces.Find(x => x.Name.ToLower() == MainSections.StandbyTransferSections[1].ToLower()) == null)
+                if (addressSpaces.Find(x => x.Name.ToLower() == MainSections.StandbyTransferSections[MainSections.I].ToLower()) == null)
                 {
                     Error error = new Error();
                     error.TypeofError = ErrorType.CantFindStandbyTransfer;
@@ -151,7 +151,7 @@ namespace S7_1500_Redundancy_Wizard
                     error.status = 2;
                     Errors.Add(error);
                 }
-                if (addressSpaces.Find(x => x.Name.ToLower() == MainSections.StandbyTransferSections[0].ToLower()) == null)
+                if (addressSpaces.Find(x => x.Name.ToLower() == MainSections.StandbyTransferSections[MainSections.Q].ToLower()) == null)
                 {
                     Error error = new Error();
                     error.TypeofError = ErrorType.CantFindStandbyTransfer;
@@ -1278,9 +1278,9 @@ namespace S7_1500_Redundancy_Wizard
             }
             // Each cache DB is given at least 50 bytes. If the range totals 20 bytes, both
             // PRE_DB_CACHE and POST_DB_CACHE get 50.
-            if (cacheSize < 50)
+            if (cacheSize < UserInputData.minDBCacheSize)
             {
-                cacheSize = 50;
+                cacheSize = UserInputData.minDBCacheSize;
             }
             try
             {
