@@ -305,8 +305,6 @@ namespace S7_1500_Redundancy_Wizard
 
             //check redundant, if single transferArea is configured
 
-            stop = false;
-
 			if (UserInputData.GSDMasterI == null || UserInputData.GSDMasterQ == null ||
                 ((UserInputData.GSDStandbyI == null || UserInputData.GSDStandbyQ == null) && !UserInputData.singleTransfer))
             {
@@ -613,9 +611,7 @@ namespace S7_1500_Redundancy_Wizard
                 }
             }
 
-            List<TIA.Subnets> netList = new List<TIA.Subnets>();
-
-            netList = API.Network.GetSubNets();
+            List<TIA.Subnets> netList = API.Network.GetSubNets();
 
             //for each device on these subnets assign the processRef based on user entered name
             foreach (String network in masterSubnet)

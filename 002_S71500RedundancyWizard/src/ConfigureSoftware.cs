@@ -401,7 +401,7 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         public static bool AlarmExport()
         {
-            string DirectoryPath = @UserInputData.FilePath;
+            string DirectoryPath = UserInputData.FilePath;
             string[] Directories = DirectoryPath.Split('\\');
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < Directories.Length - 1; i++)
@@ -776,7 +776,6 @@ namespace S7_1500_Redundancy_Wizard
         private static void configureGlobalConfigDB(Controller type)
         {
             XmlDocument document = new XmlDocument();
-            DataBlock database = new DataBlock();
             try
             {
                 document.Load(Directories.XML + "\\GLOBAL_CONFIG_DB.xml");
@@ -856,7 +855,6 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         private static void globalConfigDBAny(string attribute, string name, ref DataBlock globalConfig)
         {
-            DataBlock database = new DataBlock();
             try
             {
                 DataBlock DB = GetDB(name);
@@ -882,7 +880,6 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         private static void setQCache(DataBlock globalConfig)
         {
-            DataBlock database = new DataBlock();
             globalConfig.SetPoint("Total_Output_Bytes", UserInputData.LastQ);
             try
             {
@@ -922,7 +919,6 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         private static void setMCache(DataBlock globalConfig)
         {
-            DataBlock database = new DataBlock();
             globalConfig.SetPoint("Total_Memory_Bytes", UserInputData.LastM);
 
             try
@@ -965,11 +961,9 @@ namespace S7_1500_Redundancy_Wizard
         /// </summary>
         private static void startUpConfig(Controller type)
         {
-            Block startup = new Block();
-
             try
             {
-                startup = Block.GetBlockByNumber("100", BlockType.OB);
+                Block startup = Block.GetBlockByNumber("100", BlockType.OB);
 
                 string initID = startup.Network.GetFunctionReferenceID("INIT", "1");
                 startup.Network.RemoveVariables("1");
@@ -1232,8 +1226,7 @@ namespace S7_1500_Redundancy_Wizard
             // where 11 is absent, one DB0Size error is added with status 11.
             for(int i = int.Parse(UserInputData.DBRangeBegin); i <= int.Parse(UserInputData.DBRangeEnd); i++)
             {
-                DataBlock DB = new DataBlock();
-                DB = DataBlock.GetDBFromKey(i.ToString());
+                DataBlock DB = DataBlock.GetDBFromKey(i.ToString());
                 if(DB == null)
                 {
                     Error error = new Error();

@@ -51,7 +51,6 @@ namespace  S7_1500_Redundancy_Wizard
                     string Name = API.Devices.GetConfigName(device);
                     Name = Name.Split('_')[Name.Contains("_") ? 1 : 0];
                     Name = Name.Split('-')[0];
-                    List<string> ml = API.Devices.GetModuleNames(device);
 
                     // Case-insensitive match against either CPU name, so this entry is found
                     // whichever controller is being read.
@@ -397,7 +396,6 @@ namespace  S7_1500_Redundancy_Wizard
                 {
                     foreach (string device in subnet.Devices)
                     {
-                        string controller = API.GetControllerName(device);
                         TIA.AddressSpace adpressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
                         TIA.AddressSpace adpressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
 
