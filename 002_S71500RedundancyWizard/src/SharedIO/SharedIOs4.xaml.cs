@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using System.Windows;
 
 namespace S7_1500_Redundancy_Wizard.SharedIO
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows;
 using System.Text.RegularExpressions;
 
 namespace S7_1500_Redundancy_Wizard.SharedIO
