@@ -751,15 +751,13 @@ namespace S7_1500_Redundancy_Wizard
 
             UserInputData.LocalQ = API.Devices.GetAddressSpace(device, AddressType.output);
 
-            // hmQStart and hmQEnd carry the input range and hmIStart and hmIEnd the output range,
-            // as taken from LocalI and LocalQ here and written back below.
-            int hmQEnd = UserInputData.LocalI.EndAdress;
+            int hmIEnd = UserInputData.LocalI.EndAdress;
 
-            int hmQStart = UserInputData.LocalI.StartAdress;
+            int hmIStart = UserInputData.LocalI.StartAdress;
 
-            int hmIEnd = UserInputData.LocalQ.EndAdress;
+            int hmQEnd = UserInputData.LocalQ.EndAdress;
 
-            int hmIStart = UserInputData.LocalQ.StartAdress;
+            int hmQStart = UserInputData.LocalQ.StartAdress;
 
             List<TIA.Subnets> Networks = API.Network.GetSubNets();
 
@@ -772,40 +770,40 @@ namespace S7_1500_Redundancy_Wizard
                     // A start or end of -1 means the device has no such address space and is
                     // skipped. Ranges only grow: LocalI 100..132 and a device with inputs 90..120
                     // give 90..132.
-                    if ((iStart != -1) && (iStart < hmQStart))
+                    if ((iStart != -1) && (iStart < hmIStart))
                     {
-                        hmQStart = iStart;
+                        hmIStart = iStart;
                     }
 
                     int iEnd = API.Devices.GetAddressSpace(dev, AddressType.input).EndAdress;
 
-                    if ((iEnd != -1) && (iEnd > hmQEnd))
+                    if ((iEnd != -1) && (iEnd > hmIEnd))
                     {
-                        hmQEnd = iEnd;
+                        hmIEnd = iEnd;
                     }
 
                     int qStart = API.Devices.GetAddressSpace(dev, AddressType.output).StartAdress;
 
-                    if ((qStart != -1) && (qStart < hmIStart))
+                    if ((qStart != -1) && (qStart < hmQStart))
                     {
-                        hmIStart = qStart;
+                        hmQStart = qStart;
                     }
 
                     int qEnd = API.Devices.GetAddressSpace(dev, AddressType.output).EndAdress;
 
-                    if ((qEnd != -1) && (qEnd > hmIEnd))
+                    if ((qEnd != -1) && (qEnd > hmQEnd))
                     {
-                        hmIEnd = qEnd;
+                        hmQEnd = qEnd;
                     }
                 }
             }
 
             // configHMConfigDB and configCache size the HM from these widened ranges, so
             // getParameters must run before both.
-            UserInputData.LocalI.StartAdress = hmQStart;
-            UserInputData.LocalI.EndAdress = hmQEnd;
-            UserInputData.LocalQ.StartAdress = hmIStart;
-            UserInputData.LocalQ.EndAdress = hmIEnd;
+            UserInputData.LocalI.StartAdress = hmIStart;
+            UserInputData.LocalI.EndAdress = hmIEnd;
+            UserInputData.LocalQ.StartAdress = hmQStart;
+            UserInputData.LocalQ.EndAdress = hmQEnd;
 
         }
 
@@ -1160,7 +1158,7 @@ namespace S7_1500_Redundancy_Wizard
             foreach (String fileName in Directory.GetFiles(Directories.HM + @"\Scl"))
             {
 
-                string namespec;
+                string name;
 
                 using (StreamReader sr = new StreamReader(fileName))
                 {
@@ -1168,10 +1166,10 @@ namespace S7_1500_Redundancy_Wizard
                     // first line, so FUNCTION_BLOCK "X" gives X. A first line without quotes
                     // throws IndexOutOfRangeException. An empty file makes ReadLine return null,
                     // and Split then throws.
-                    namespec = sr.ReadLine().Split('"')[1];
+                    name = sr.ReadLine().Split('"')[1];
                 }
 
-                API.AddSourceFile(device, namespec, fileName);
+                API.AddSourceFile(device, name, fileName);
             }
             // Blocks are generated once, after all sources have been added.
             API.GernerateBlocksFromSource(device);
@@ -1209,18 +1207,18 @@ namespace S7_1500_Redundancy_Wizard
 
             List<String> devSubnets = API.Devices.GetSubnet(device);
 
-            String DBsetter = "MASTER_SYNC_BLOCK";
+            String section = "MASTER_SYNC_BLOCK";
 
             if (type == Controller.Standby)
             {
-                DBsetter = "STANDBY_SYNC_BLOCK";
+                section = "STANDBY_SYNC_BLOCK";
             }
 
             int index = 0;
             foreach (string subnet in devSubnets)
             {
                 // Each subnet of the controller is scanned in its own call; the index goes on.
-                gsdHMSelector(subnet, hmIODB, DBsetter, iOAddressChange, ref index); 
+                gsdHMSelector(subnet, hmIODB, section, iOAddressChange, ref index); 
             }
 
             // Saved under Directories.XML\Test rather than to the DB's own path, which is where
@@ -1238,17 +1236,17 @@ namespace S7_1500_Redundancy_Wizard
 
             List<String> devSubnets = API.Devices.GetSubnet(device);
 
-            String DBsetter = "MASTER_ALARM";
+            String section = "MASTER_ALARM";
 
             if (type == Controller.Standby)
             {
-                DBsetter = "STANDBY_ALARM";
+                section = "STANDBY_ALARM";
             }
 
             int index = 0;
             foreach (string subnet in devSubnets)
             {
-                gsdHMSelector(subnet, alarmDB, DBsetter, AlarmAreasDBchange, ref index);
+                gsdHMSelector(subnet, alarmDB, section, AlarmAreasDBchange, ref index);
             }
 
             alarmDB.Save(Directories.XML + @"\Test\" + alarmDB.Name + ".xml");
@@ -1258,7 +1256,7 @@ namespace S7_1500_Redundancy_Wizard
         static private void gsdHMSelector
             (String subnetName,
             TIA.DataBlock DB,
-            String memBLock,
+            String section,
             Func<TIA.DataBlock, string, int, string, int> DBsetter,
             ref int i)
         {
@@ -1271,7 +1269,7 @@ namespace S7_1500_Redundancy_Wizard
             // A subnet missing from the stored list leaves the DB unchanged.
             if (subnets.Find(x => x.Name == subnetName) != null)
             {
-                TIA.Subnets devices = subnets.Find(x => x.Name == subnetName);
+                TIA.Subnets subnet = subnets.Find(x => x.Name == subnetName);
 
                 foreach (String dev in HMDevices)
                 {
@@ -1280,7 +1278,7 @@ namespace S7_1500_Redundancy_Wizard
                     HMProfiNamePairs.Add(dev, (string)API.Devices.GetProfinetName(dev));
                 }
 
-                foreach (String dev in devices.Devices)
+                foreach (String dev in subnet.Devices)
                 {
                     devProfiNamePairs.Add(dev, (string)API.Devices.GetProfinetName(dev));
                 }
@@ -1291,7 +1289,7 @@ namespace S7_1500_Redundancy_Wizard
 
                     HMProfiNamePairs.TryGetValue(HM, out HMProfiName);
 
-                    foreach (String dev in devices.Devices)
+                    foreach (String dev in subnet.Devices)
                     {
                         string devProfiName;
 
@@ -1302,7 +1300,7 @@ namespace S7_1500_Redundancy_Wizard
                         // the order of HMDevices.
                         if (devProfiName == HMProfiName)
                         {
-                            i = DBsetter(DB, memBLock, i, dev);
+                            i = DBsetter(DB, section, i, dev);
                         }
                     }
                 }
@@ -1313,10 +1311,10 @@ namespace S7_1500_Redundancy_Wizard
         /// Writes one ALARM_AREAS entry: the input start of the section named by block, the device
         /// number, and a fixed LENGTH of 2.
         /// </summary>
-        static private int AlarmAreasDBchange(TIA.DataBlock DB, String block, int index, String networkDevices)
+        static private int AlarmAreasDBchange(TIA.DataBlock DB, String block, int index, String device)
         {
-            DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "I_ADDRESS", API.Devices.GetAddressSpace(networkDevices, block, AddressType.input).StartAdress.ToString());
-            DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "DEVICE_NUMBER", API.Devices.GetDeviceNumber(networkDevices).ToString());
+            DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "I_ADDRESS", API.Devices.GetAddressSpace(device, block, AddressType.input).StartAdress.ToString());
+            DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "DEVICE_NUMBER", API.Devices.GetDeviceNumber(device).ToString());
             DB.ArraySetPoint("ALARM_AREAS", index.ToString(), "LENGTH", "2");
             index++;
             return index;
@@ -1325,9 +1323,9 @@ namespace S7_1500_Redundancy_Wizard
         /// <summary>
         /// Writes the output start of the section named by block into IntArray at index.
         /// </summary>
-        static private int iOAddressChange(TIA.DataBlock DB, String block, int index, String networkDevices)
+        static private int iOAddressChange(TIA.DataBlock DB, String block, int index, String device)
         {
-            DB.ArraySetPoint("IntArray", index.ToString(), API.Devices.GetAddressSpace(networkDevices, block, AddressType.output).StartAdress.ToString());
+            DB.ArraySetPoint("IntArray", index.ToString(), API.Devices.GetAddressSpace(device, block, AddressType.output).StartAdress.ToString());
             index++;
             return index;
         }

@@ -1068,47 +1068,47 @@ namespace S7_1500_Redundancy_Wizard
             main.Load(mainDocument,Directories.XML + "\\Main.xml");
 
             //Find USER_PROGRAM network
-            int collumn = 1;
-            while(main.Network.GetFunctionReferenceID("USER_PROGRAM",collumn.ToString()) == null)
+            int network = 1;
+            while(main.Network.GetFunctionReferenceID("USER_PROGRAM",network.ToString()) == null)
             {
-                collumn++;
+                network++;
             }
 
             //Get Initial data
-            string OldUserID = main.Network.GetFunctionReferenceID("USER_PROGRAM", collumn.ToString());
+            string OldUserID = main.Network.GetFunctionReferenceID("USER_PROGRAM", network.ToString());
             // IDs are captured before RemoveParts so the same variables can be rewired to the call
             // afterwards.
-            string MasterVariableID = main.Network.GetVariableReferenceID("MSControl.MasterControl",collumn.ToString());
+            string MasterVariableID = main.Network.GetVariableReferenceID("MSControl.MasterControl",network.ToString());
 
-            string StartUpID = main.Network.GetVariableReferenceID("Initial_Call", collumn.ToString());
-            string RemanenceID = main.Network.GetVariableReferenceID("Remanence", collumn.ToString());
+            string StartUpID = main.Network.GetVariableReferenceID("Initial_Call", network.ToString());
+            string RemanenceID = main.Network.GetVariableReferenceID("Remanence", network.ToString());
 
-            main.Network.RemoveParts(collumn.ToString());
+            main.Network.RemoveParts(network.ToString());
             string BoolID;
 
             if (type == Controller.Standby)
             {
-                BoolID = (main.Network.InsertContact(Contact.NC, main, collumn.ToString())).ToString();
+                BoolID = (main.Network.InsertContact(Contact.NC, main, network.ToString())).ToString();
             }
             else
             {
-                BoolID = (main.Network.InsertContact(Contact.NO, main, collumn.ToString())).ToString();
+                BoolID = (main.Network.InsertContact(Contact.NO, main, network.ToString())).ToString();
             }
 
-            main.Network.ClearWires(collumn.ToString());
+            main.Network.ClearWires(network.ToString());
 
-            main.Network.AddWire("Powerrail", null, "in", BoolID, collumn.ToString());
-            main.Network.AddWire("IdentCon", MasterVariableID, "operand", BoolID, collumn.ToString());
-            main.Network.AddWire("NameCon", "Out", BoolID, "en", OldUserID, collumn.ToString());
+            main.Network.AddWire("Powerrail", null, "in", BoolID, network.ToString());
+            main.Network.AddWire("IdentCon", MasterVariableID, "operand", BoolID, network.ToString());
+            main.Network.AddWire("NameCon", "Out", BoolID, "en", OldUserID, network.ToString());
             // Initial_Call and Remanence are wired to inputs 1 and 2 only when the original
             // network used them.
             if (StartUpID != null)
             {
-                main.Network.AddWire("IdentCon", StartUpID, "1", OldUserID, collumn.ToString());
+                main.Network.AddWire("IdentCon", StartUpID, "1", OldUserID, network.ToString());
             }
             if(RemanenceID != null)
             {
-                main.Network.AddWire("IdentCon", RemanenceID, "2", OldUserID, collumn.ToString());
+                main.Network.AddWire("IdentCon", RemanenceID, "2", OldUserID, network.ToString());
             }
 
             // A Profibus handling network is inserted as network 1 only when both CPUs have

@@ -16,8 +16,8 @@ namespace  S7_1500_Redundancy_Wizard
         /// </summary>
         public static void GetProjectData(List<string> Devices, Controller type, TIA.Openess API)
         {
-            TIA.AddressSpace adpressSpaceMasterQ = new TIA.AddressSpace();
-            TIA.AddressSpace adpressSpaceStandbyI = new TIA.AddressSpace();
+            TIA.AddressSpace addressSpaceMasterQ = new TIA.AddressSpace();
+            TIA.AddressSpace addressSpaceStandbyI = new TIA.AddressSpace();
 
             // int.Parse throws FormatException if any of these user fields is empty or not a
             // number. A negative value counts as unset in the second pass: the first section start
@@ -40,8 +40,8 @@ namespace  S7_1500_Redundancy_Wizard
 
             foreach (string device in Devices)
             {
-                TIA.AddressSpace adpressSpaceQ = new TIA.AddressSpace();
-                TIA.AddressSpace adpressSpaceI = new TIA.AddressSpace();
+                TIA.AddressSpace addressSpaceQ = new TIA.AddressSpace();
+                TIA.AddressSpace addressSpaceI = new TIA.AddressSpace();
 
                 // Read address space from GSD projects:
                 if (API.Devices.GetSubtype(device) != null && API.Devices.GetSubtype(device).Contains("GSD"))
@@ -81,77 +81,77 @@ namespace  S7_1500_Redundancy_Wizard
                 // otherwise used in other transfer areas
                 if (API.Devices.GetModuleNames(device).Find(x => x.ToLower().Contains(transferNameQ.ToLower())) != null) //module used for M/S
                 {
-                    adpressSpaceQ = API.Devices.GetAddressSpace(device, transferNameQ, TIA.AddressType.output);
+                    addressSpaceQ = API.Devices.GetAddressSpace(device, transferNameQ, TIA.AddressType.output);
                     // Any range reaching MSXferStart counts as an overlap. Errors are only
                     // collected and scanning continues, so one device can add up to four entries.
-                    if (adpressSpaceQ.EndAdress >= UserInputData.MSXferStart)
+                    if (addressSpaceQ.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
                         err.TypeofError = ErrorType.IOXferOverlap;
                         string profiName = API.Devices.GetProfinetName(device).ToString();
-                        err.device = string.Format("Module {0}.{1} address Q{2} overlapping M/S transfer start at {3}", profiName, transferNameQ, adpressSpaceQ.EndAdress - 1, UserInputData.MSXferStart);
+                        err.device = string.Format("Module {0}.{1} address Q{2} overlapping M/S transfer start at {3}", profiName, transferNameQ, addressSpaceQ.EndAdress - 1, UserInputData.MSXferStart);
                         ConfigureSharedIO.Errors.Add(err);
 
                     }
                     // Widen the running range to cover this module: the end only grows and the
                     // start only shrinks.
-                    if (adpressSpaceQ.EndAdress > adpressSpaceStandbyI.EndAdress)
-                        adpressSpaceStandbyI.EndAdress = adpressSpaceQ.EndAdress;
-                    if (adpressSpaceQ.StartAdress < adpressSpaceStandbyI.StartAdress)
-                        adpressSpaceStandbyI.StartAdress = adpressSpaceQ.StartAdress;
+                    if (addressSpaceQ.EndAdress > addressSpaceStandbyI.EndAdress)
+                        addressSpaceStandbyI.EndAdress = addressSpaceQ.EndAdress;
+                    if (addressSpaceQ.StartAdress < addressSpaceStandbyI.StartAdress)
+                        addressSpaceStandbyI.StartAdress = addressSpaceQ.StartAdress;
 
-                    adpressSpaceI = API.Devices.GetAddressSpace(device, transferNameQ, TIA.AddressType.input);
-                    if (adpressSpaceI.EndAdress >= UserInputData.MSXferStart)
+                    addressSpaceI = API.Devices.GetAddressSpace(device, transferNameQ, TIA.AddressType.input);
+                    if (addressSpaceI.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
                         err.TypeofError = ErrorType.IOXferOverlap;
                         string profiName = API.Devices.GetProfinetName(device).ToString();
-                        err.device = string.Format("Module {0}.{1} address I{2} overlapping M/S transfer start at {3}", profiName, transferNameQ, adpressSpaceI.EndAdress - 1, UserInputData.MSXferStart);
+                        err.device = string.Format("Module {0}.{1} address I{2} overlapping M/S transfer start at {3}", profiName, transferNameQ, addressSpaceI.EndAdress - 1, UserInputData.MSXferStart);
                         ConfigureSharedIO.Errors.Add(err);
 
                     }
 
-                    if (adpressSpaceI.EndAdress > adpressSpaceMasterQ.EndAdress)
-                        adpressSpaceMasterQ.EndAdress = adpressSpaceI.EndAdress;
-                    if (adpressSpaceI.StartAdress < adpressSpaceMasterQ.StartAdress)
-                        adpressSpaceMasterQ.StartAdress = adpressSpaceI.StartAdress;
+                    if (addressSpaceI.EndAdress > addressSpaceMasterQ.EndAdress)
+                        addressSpaceMasterQ.EndAdress = addressSpaceI.EndAdress;
+                    if (addressSpaceI.StartAdress < addressSpaceMasterQ.StartAdress)
+                        addressSpaceMasterQ.StartAdress = addressSpaceI.StartAdress;
 
-                    adpressSpaceQ = API.Devices.GetAddressSpace(device, transferNameI, TIA.AddressType.output);
-                    if (adpressSpaceQ.EndAdress >= UserInputData.MSXferStart)
+                    addressSpaceQ = API.Devices.GetAddressSpace(device, transferNameI, TIA.AddressType.output);
+                    if (addressSpaceQ.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
                         err.TypeofError = ErrorType.IOXferOverlap;
                         string profiName = API.Devices.GetProfinetName(device).ToString();
-                        err.device = string.Format("Module {0}.{1} address Q{2} overlapping M/S transfer start at {3}", profiName, transferNameI, adpressSpaceQ.EndAdress - 1, UserInputData.MSXferStart);
+                        err.device = string.Format("Module {0}.{1} address Q{2} overlapping M/S transfer start at {3}", profiName, transferNameI, addressSpaceQ.EndAdress - 1, UserInputData.MSXferStart);
                         ConfigureSharedIO.Errors.Add(err);
 
                     }
-                    if (adpressSpaceQ.EndAdress > adpressSpaceStandbyI.EndAdress)
-                        adpressSpaceStandbyI.EndAdress = adpressSpaceQ.EndAdress;
-                    if (adpressSpaceQ.StartAdress < adpressSpaceStandbyI.StartAdress)
-                        adpressSpaceStandbyI.StartAdress = adpressSpaceQ.StartAdress;
+                    if (addressSpaceQ.EndAdress > addressSpaceStandbyI.EndAdress)
+                        addressSpaceStandbyI.EndAdress = addressSpaceQ.EndAdress;
+                    if (addressSpaceQ.StartAdress < addressSpaceStandbyI.StartAdress)
+                        addressSpaceStandbyI.StartAdress = addressSpaceQ.StartAdress;
 
-                    adpressSpaceI = API.Devices.GetAddressSpace(device, transferNameI, TIA.AddressType.input);
-                    if (adpressSpaceI.EndAdress >= UserInputData.MSXferStart)
+                    addressSpaceI = API.Devices.GetAddressSpace(device, transferNameI, TIA.AddressType.input);
+                    if (addressSpaceI.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
                         err.TypeofError = ErrorType.IOXferOverlap;
                         string profiName = API.Devices.GetProfinetName(device).ToString();
-                        err.device = string.Format("Module {0}.{1} address I{2} overlapping M/S transfer start at {3}", profiName, transferNameI, adpressSpaceI.EndAdress - 1, UserInputData.MSXferStart);
+                        err.device = string.Format("Module {0}.{1} address I{2} overlapping M/S transfer start at {3}", profiName, transferNameI, addressSpaceI.EndAdress - 1, UserInputData.MSXferStart);
                         ConfigureSharedIO.Errors.Add(err);
                     }
-                    if (adpressSpaceI.EndAdress > adpressSpaceMasterQ.EndAdress)
-                        adpressSpaceMasterQ.EndAdress = adpressSpaceI.EndAdress;
-                    if (adpressSpaceI.StartAdress < adpressSpaceMasterQ.StartAdress)
-                        adpressSpaceMasterQ.StartAdress = adpressSpaceI.StartAdress;
+                    if (addressSpaceI.EndAdress > addressSpaceMasterQ.EndAdress)
+                        addressSpaceMasterQ.EndAdress = addressSpaceI.EndAdress;
+                    if (addressSpaceI.StartAdress < addressSpaceMasterQ.StartAdress)
+                        addressSpaceMasterQ.StartAdress = addressSpaceI.StartAdress;
 
                 }
                 else //other type of module
                 {
                     // With no transfer module, the device's whole I/O range is checked and
                     // accumulated in the same way.
-                    adpressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
-                    if (adpressSpaceQ.EndAdress >= UserInputData.MSXferStart)
+                    addressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
+                    if (addressSpaceQ.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
                         err.TypeofError = ErrorType.IOXferOverlap;
@@ -162,17 +162,17 @@ namespace  S7_1500_Redundancy_Wizard
                         {
                             profiName = API.Devices.GetProfinetName(device).ToString();
                         }
-                        err.device = string.Format("Module {0}.Local_IO address Q{1} overlapping M/S transfer start at {2}", profiName, adpressSpaceQ.EndAdress , UserInputData.MSXferStart);
+                        err.device = string.Format("Module {0}.Local_IO address Q{1} overlapping M/S transfer start at {2}", profiName, addressSpaceQ.EndAdress , UserInputData.MSXferStart);
                         ConfigureSharedIO.Errors.Add(err);
 
                     }
-                    if (adpressSpaceQ.EndAdress > adpressSpaceStandbyI.EndAdress)
-                        adpressSpaceStandbyI.EndAdress = adpressSpaceQ.EndAdress;
-                    if (adpressSpaceQ.StartAdress < adpressSpaceStandbyI.StartAdress)
-                        adpressSpaceStandbyI.StartAdress = adpressSpaceQ.StartAdress;
+                    if (addressSpaceQ.EndAdress > addressSpaceStandbyI.EndAdress)
+                        addressSpaceStandbyI.EndAdress = addressSpaceQ.EndAdress;
+                    if (addressSpaceQ.StartAdress < addressSpaceStandbyI.StartAdress)
+                        addressSpaceStandbyI.StartAdress = addressSpaceQ.StartAdress;
 
-                    adpressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
-                    if (adpressSpaceI.EndAdress >= UserInputData.MSXferStart)
+                    addressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
+                    if (addressSpaceI.EndAdress >= UserInputData.MSXferStart)
                     {
                         Error err = new Error();
                         err.TypeofError = ErrorType.IOXferOverlap;
@@ -181,27 +181,27 @@ namespace  S7_1500_Redundancy_Wizard
                         {
                             profiName = API.Devices.GetProfinetName(device).ToString();
                         }
-                        err.device = string.Format("Module {0}.Local_IO address I{1} overlapping M/S transfer start at {2}", profiName, adpressSpaceI.EndAdress, UserInputData.MSXferStart);
+                        err.device = string.Format("Module {0}.Local_IO address I{1} overlapping M/S transfer start at {2}", profiName, addressSpaceI.EndAdress, UserInputData.MSXferStart);
                         ConfigureSharedIO.Errors.Add(err);
                     }
-                    if (adpressSpaceI.EndAdress > adpressSpaceMasterQ.EndAdress)
-                        adpressSpaceMasterQ.EndAdress = adpressSpaceI.EndAdress;
-                    if (adpressSpaceI.StartAdress < adpressSpaceMasterQ.StartAdress)
-                        adpressSpaceMasterQ.StartAdress = adpressSpaceI.StartAdress;
+                    if (addressSpaceI.EndAdress > addressSpaceMasterQ.EndAdress)
+                        addressSpaceMasterQ.EndAdress = addressSpaceI.EndAdress;
+                    if (addressSpaceI.StartAdress < addressSpaceMasterQ.StartAdress)
+                        addressSpaceMasterQ.StartAdress = addressSpaceI.StartAdress;
                 }
 
             }
             // With no I/O found, the end stays at zero or below. Clamping it to 1 makes LastI and
             // LastQ at least 1 after the step below.
-            if (adpressSpaceMasterQ.EndAdress <= 0)
-                adpressSpaceMasterQ.EndAdress = 1;
-            if (adpressSpaceStandbyI.EndAdress <= 0)
-                adpressSpaceStandbyI.EndAdress = 1;
+            if (addressSpaceMasterQ.EndAdress <= 0)
+                addressSpaceMasterQ.EndAdress = 1;
+            if (addressSpaceStandbyI.EndAdress <= 0)
+                addressSpaceStandbyI.EndAdress = 1;
 
-            if (int.Parse(UserInputData.LastI) < adpressSpaceMasterQ.EndAdress)
-                UserInputData.LastI = adpressSpaceMasterQ.EndAdress.ToString();
-            if (int.Parse(UserInputData.LastQ) < adpressSpaceStandbyI.EndAdress)
-                UserInputData.LastQ = adpressSpaceStandbyI.EndAdress.ToString();
+            if (int.Parse(UserInputData.LastI) < addressSpaceMasterQ.EndAdress)
+                UserInputData.LastI = addressSpaceMasterQ.EndAdress.ToString();
+            if (int.Parse(UserInputData.LastQ) < addressSpaceStandbyI.EndAdress)
+                UserInputData.LastQ = addressSpaceStandbyI.EndAdress.ToString();
 
             // Second pass: check where each CPU's M/S transfer sections sit in its I-device space.
             // CPU names are compared with exact case here, unlike the case-insensitive match in
@@ -396,10 +396,10 @@ namespace  S7_1500_Redundancy_Wizard
                 {
                     foreach (string device in subnet.Devices)
                     {
-                        TIA.AddressSpace adpressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
-                        TIA.AddressSpace adpressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
+                        TIA.AddressSpace addressSpaceI = API.Devices.GetAddressSpace(device, TIA.AddressType.input);
+                        TIA.AddressSpace addressSpaceQ = API.Devices.GetAddressSpace(device, TIA.AddressType.output);
 
-                        if (adpressSpaceI.StartAdress > -1 || adpressSpaceQ.StartAdress > -1)
+                        if (addressSpaceI.StartAdress > -1 || addressSpaceQ.StartAdress > -1)
                         {
                             ++networks;
                             // Stop scanning this subnet after its first I/O device, so the subnet
