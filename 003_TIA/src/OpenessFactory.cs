@@ -38,7 +38,7 @@ namespace TIA
         static Assembly myResolver(object sender, ResolveEventArgs args)
         {
             // this handler is called only when the common language runtime tries to bind to the assembly and fails
-            string strTempAssmbPath = "";
+            string assemblyPath = "";
 
             int indx = args.Name.IndexOf(',');
             if (indx == -1) return null;
@@ -59,11 +59,11 @@ namespace TIA
                     // Returning null lets the runtime raise its usual load error.
                     return null;
                 }
-                strTempAssmbPath = Path.Combine(rk.GetValue("Path").ToString(), @"PublicAPI\V13 SP1", shortName);
+                assemblyPath = Path.Combine(rk.GetValue("Path").ToString(), @"PublicAPI\V13 SP1", shortName);
             }
-            if (File.Exists(strTempAssmbPath))
+            if (File.Exists(assemblyPath))
             {
-                return (Assembly.LoadFrom(strTempAssmbPath));
+                return (Assembly.LoadFrom(assemblyPath));
             }
             return null;
         }

@@ -23,7 +23,7 @@ namespace TIA
         /// </summary>
         public List<Subnets> GetSubNets()
         {
-            List<Subnets> subnet = new List<Subnets>();
+            List<Subnets> subnets = new List<Subnets>();
             foreach (Subnet s in Project.Subnets)
             {
                 foreach(Node n in s.Nodes)
@@ -36,30 +36,30 @@ namespace TIA
                         o = ((IEngineeringInstance)o).Parent;
                     }
                     var d = o as Device;
-                    if (subnet.Find(x => x.Name == s.Name) != null)
+                    if (subnets.Find(x => x.Name == s.Name) != null)
                     {
-                        subnet.Find(x => x.Name == s.Name).Devices.Add(d.Name);
+                        subnets.Find(x => x.Name == s.Name).Devices.Add(d.Name);
                     }
                     else
                     {
-                        Subnets temp = new Subnets();
-                        temp.Name = s.Name;
+                        Subnets newSubnet = new Subnets();
+                        newSubnet.Name = s.Name;
                         // The network type is decided only by whether the config type name
                         // contains "pb" in any letter case. Everything else counts as Profinet.
                         if (s.ConfigObjectTypeName.ToLower().Contains("pb"))
                         {
-                            temp.Type = NetworkType.Profibus;
+                            newSubnet.Type = NetworkType.Profibus;
                         }
                         else
                         {
-                            temp.Type = NetworkType.Profinet;
+                            newSubnet.Type = NetworkType.Profinet;
                         }
-                        temp.Devices.Add(d.Name);
-                        subnet.Add(temp);
+                        newSubnet.Devices.Add(d.Name);
+                        subnets.Add(newSubnet);
                     }
                 }
             }
-            return subnet;
+            return subnets;
         }
     }
 
